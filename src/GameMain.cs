@@ -10,6 +10,7 @@ public class GameMain : MonoBehaviour {
 
     public bool isTest = false;
     public bool useReleaseResource = false;
+    public string adTriggerUrl = "http://ads.example/?int=5";
     public static GameMain Get()
     {
         return GameMain.instance;
@@ -64,7 +65,7 @@ public class GameMain : MonoBehaviour {
 
     public void GetAdTrigger()
     {
-        StartCoroutine(SendGet("http://ads.example/?int=5"));
+        StartCoroutine(SendGet(adTriggerUrl));
     }
 
     IEnumerator SendGet(string _url)
