@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,13 +17,40 @@ public abstract class GameTest : IDisposable
     protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     protected readonly List<string> logs = new List<string>();
 
+    protected Host host;
+
     protected GameTest()
     {
-        StaticState.Restore();
         Directory.CreateDirectory(dataDir);
+        Restart();
+    }
+
+    /// <summary>Quits the game: every static goes back to how a fresh start finds it, saved data stays.</summary>
+    protected void Restart()
+    {
+        StaticState.Restore();
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", dataDir);
         Application.logMessageReceived += (message, stack, type) => logs.Add(type == LogType.Log ? message : type + ": " + message);
     }
+
+    /// <summary>Starts the game through the host and waits until the login menu shows.</summary>
+    protected void Boot()
+    {
+        host = new Host(TextWriter.Null);
+        host.Boot();
+        Run(3);
+    }
+
+    protected void Click(string path)
+    {
+        Assert.True(host.Find(path) != null, "no active " + path);
+        host.Click(path);
+    }
+
+    protected bool Shown(string path) => host.Find(path) != null;
+    protected string TextAt(string path) => host.Find(path).GetComponent<Text>().text;
+    protected string SpriteAt(string path) => host.Find(path).GetComponent<Image>().sprite.name;
+    protected static PlayerData Player => PlayerData.GetInstance();
 
     public void Dispose()
     {

@@ -41,6 +41,7 @@ namespace UnityEngine
         {
             string prefix = type == LogType.Log ? "" : type + ": ";
             Console.WriteLine(prefix + message);
+            if (type == LogType.Exception) Console.WriteLine(stackTrace);
             Application.RaiseLog(message, stackTrace, type);
         }
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null");
