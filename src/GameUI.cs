@@ -202,6 +202,11 @@ public class GameUI : UIBase<GameUI>
 
     public void AddPlayerInfo(string playerName, int rank = 1, int score = 0)
     {
+        PlayerInfoModel model = new PlayerInfoModel();
+        model.PlayerName = playerName;
+        model.RankNumber = rank;
+        model.Score = score;
+        playersDictionary[playerName] = model;
     }
 
     public void RemovePlayerInfo(string playerName)

@@ -108,12 +108,12 @@ public class HardRobot : BaseRobot {
                             }
                         }
                     }
-                    attackTimer = Time.time + Random.Range(lockPlayerRange.x, lockPlayerRange.y);
+                    changeTargetTimer = Time.time + Random.Range(lockPlayerRange.x, lockPlayerRange.y);
                 }
                 else if (attackOver) {
                     target = FindClosestTarget();
                     if (target != null) {
-                        attackTimer = Time.time + Random.Range(targetLockRange.x, targetLockRange.y);
+                        changeTargetTimer = Time.time + Random.Range(targetLockRange.x, targetLockRange.y);
                     }
                 }
                 else {

@@ -53,6 +53,8 @@ public class MoveShape : MonoBehaviour {
 
     public void StartMove()
     {
+        SplineMove.speed = Speed;
+        SplineMove.SetPath(PathManager);
     }
     
     public void StopMove()

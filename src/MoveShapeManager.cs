@@ -29,6 +29,7 @@ public class MoveShapeManager : MonoBehaviour {
     
     // Use this for initialization
     void Start () {
+        Init();
         StartCoroutine(ReCreate());
 	}
     
@@ -159,5 +160,15 @@ public class MoveShapeManager : MonoBehaviour {
     IEnumerator Create(int flag, GameObject[] prefabs,PathManager path, float speed)
     {
         yield return new WaitForEndOfFrame();
+        int startPoint = Random.Range(0, path.waypoints.Length);
+        var prefab = prefabs[Random.Range(0, prefabs.Length)];
+        GameObject go = GameObject.Instantiate(prefab, path.waypoints[startPoint].position, Quaternion.identity);
+        var ms = go.AddComponent<MoveShape>();
+        ms.Prefabs = prefabs;
+        ms.Flag = flag;
+        ms.Speed = speed;
+        ms.PathManager = path;
+        ms.SplineMove.startPoint = startPoint;
+        ms.StartMove();
     }
 }

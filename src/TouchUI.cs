@@ -35,6 +35,7 @@ public class TouchUI : UIBase<TouchUI>
     public override void OnStart()
     {
         leftRT = mRectRoot.Find("LeftPanel").GetComponent<RectTransform>();
+        rightRT = mRectRoot.Find("RightPanel").GetComponent<RectTransform>();
         joystickBg = leftRT.Find("JoystickBG").GetComponent<RectTransform>();
         joystick = joystickBg.Find("Joystick").GetComponent<RectTransform>();
 

@@ -52,6 +52,14 @@ public abstract class GameTest : IDisposable
     protected string SpriteAt(string path) => host.Find(path).GetComponent<Image>().sprite.name;
     protected static PlayerData Player => PlayerData.GetInstance();
 
+    protected static string LastTip()
+    {
+        string tip = null;
+        foreach (Transform t in GameObject.Find("UI/Canvas").transform)
+            if (t.name.StartsWith("FloatTipsUI")) tip = t.Find("Panel/name").GetComponent<Text>().text;
+        return tip;
+    }
+
     public void Dispose()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA", null);

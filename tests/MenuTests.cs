@@ -15,14 +15,6 @@ public class MenuTests : GameTest
     const string Ready = "StartReadyUI/Panel/";
     static int Today => DateTime.Now.DayOfYear;
 
-    string LastTip()
-    {
-        string tip = null;
-        foreach (Transform t in GameObject.Find("UI/Canvas").transform)
-            if (t.name.StartsWith("FloatTipsUI")) tip = t.Find("Panel/name").GetComponent<Text>().text;
-        return tip;
-    }
-
     static AudioSource Audio(string name) => GameObject.Find("Audios/" + name).GetComponent<AudioSource>();
 
     void StartGame(string modeButton)

@@ -205,10 +205,11 @@ namespace UnityEngine
             Send(message, b, a);
         }
 
-        // To the collider's object, and to its rigidbody's object when that is another one.
+        // To the collider's object, and to its rigidbody's object when that is another one; a pair
+        // that an earlier message of this step switched off is not told.
         static void Send(string message, Collider self, Collider other)
         {
-            if (self == null || other == null) return;
+            if (self == null || other == null || (message != "OnTriggerExit" && !(self.IsLive && other.IsLive))) return;
             self.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
             Rigidbody body = self.attachedRigidbody;
             if (body != null && body.gameObject != self.gameObject)

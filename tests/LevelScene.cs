@@ -1,0 +1,151 @@
+// What the Level/Game scene holds (the scene itself is not written): the level manager with its
+// spawn points and weighted robot prefabs, the holes' prefabs with their sensors and skin child,
+// items, the enemy arrows, a moving shapes' path, the camera's follow and see-through parts and
+// the HUD's float panel. Tests start a round from the menu; the scene is built when it loads.
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Com.LuisPedroFonseca.ProCamera2D;
+using SWS;
+
+public class LevelScene
+{
+    public LevelManager manager;
+    public GameObject normalRobot, hardRobot, car;
+    public EnemyPositionMonitor monitor;
+    public MoveShapeManager shapes;
+    public PathManager road;
+    public Transform prefabs;
+
+    public static LevelScene Build(int enemies)
+    {
+        var level = new LevelScene();
+        level.prefabs = new GameObject("Prefabs").transform;
+        level.prefabs.gameObject.SetActive(false);
+
+        GameObject player = level.Hole("PlayerHole", typeof(MainController), typeof(PlayerController), "Player");
+        level.normalRobot = level.Hole("NormalRobot", typeof(AIController), typeof(NormalRobot), "Enemy");
+        level.hardRobot = level.Hole("HardRobot", typeof(AIController), typeof(HardRobot), "Enemy");
+        var normal = level.normalRobot.GetComponent<NormalRobot>();
+        normal.targetLockRange = new Vector2(2, 4);
+        normal.attackWeight = 0.5f;
+        var hard = level.hardRobot.GetComponent<HardRobot>();
+        hard.targetLockRange = hard.attackLockRange = hard.lockPlayerRange = new Vector2(2, 4);
+        hard.closeTargetWeight = hard.attackWeight = 0.5f;
+
+        var go = new GameObject("LevelManager");
+        LevelManager manager = level.manager = go.AddComponent<LevelManager>();
+        manager.readyTime = 3;
+        manager.firstAlarmTime = 60;
+        manager.secondAlarmTime = 30;
+        manager.lenghtOfAlarmTimeMenuShow = 3;
+        manager.enemyCount = enemies;
+        manager.playerPrefab = player;
+        manager.createPositions = new Transform[enemies + 1];
+        for (int i = 0; i <= enemies; i++)
+        {
+            manager.createPositions[i] = new GameObject("Create" + i).transform;
+            manager.createPositions[i].position = new Vector3(40 * i, 0, 0);
+        }
+        manager.enemySpawnConfig.Add(new LevelManager.SpawnWeightConfig
+        {
+            levelMin = 1,
+            levelMax = 10,
+            enemyConfig = new[]
+            {
+                new LevelManager.EnemyConfig { prefab = level.normalRobot, weight = 1 },
+                new LevelManager.EnemyConfig { prefab = level.hardRobot, weight = 1 },
+            },
+        });
+
+        var canvas = GameObject.Find("UI/Canvas").transform;
+        var floatPanel = new GameObject("FloatPanel", typeof(RectTransform));
+        floatPanel.transform.SetParent(canvas, false);
+
+        var uiCamera = new GameObject("UICamera", typeof(Camera)).GetComponent<Camera>();
+        uiCamera.orthographic = true;
+        level.monitor = new GameObject("EnemyPositionMonitor").AddComponent<EnemyPositionMonitor>();
+        level.monitor.uiCamera = uiCamera;
+        level.monitor.viewPortRange = new Vector4(0.1f, 0.9f, 0.1f, 0.9f);
+        for (int i = 0; i < 3; i++)
+        {
+            var arrow = new GameObject("Arrow" + i, typeof(RectTransform)).AddComponent<EnemyMonitorItem>();
+            arrow.transform.SetParent(floatPanel.transform, false);
+            arrow.arrow = arrow.gameObject.AddComponent<Image>();
+            arrow.directionItem = new GameObject("Direction", typeof(RectTransform)).transform;
+            arrow.directionItem.SetParent(arrow.transform, false);
+            arrow.configs = new[] { new EnemyMonitorItem.MonitorConfig { type = PositionMonitorTargetType.Enemy, arrow = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero) } };
+            level.monitor.instanceList.Add(arrow);
+        }
+
+        level.road = new GameObject("Road").AddComponent<PathManager>();
+        level.road.waypoints = new Transform[3];
+        for (int i = 0; i < 3; i++)
+        {
+            level.road.waypoints[i] = new GameObject("Waypoint" + i).transform;
+            level.road.waypoints[i].SetParent(level.road.transform);
+            level.road.waypoints[i].position = new Vector3(-100 + 10 * i, 0, -100);
+        }
+        level.car = Item(1, 5);
+        level.car.transform.SetParent(level.prefabs);
+        level.shapes = new GameObject("MoveShapeManager").AddComponent<MoveShapeManager>();
+        level.shapes.CarPrefabs = new[] { level.car };
+        level.shapes.CarPaths = new[] { level.road };
+        level.shapes.CarCounts = new[] { 1 };
+
+        GameObject camera = Camera.main.gameObject;
+        camera.transform.position = new Vector3(0, 20, -10);
+        camera.transform.rotation = Quaternion.Euler(60, 0, 0);
+        camera.AddComponent<ProCamera2D>().axis = MovementAxis.XZ;
+        camera.AddComponent<CameraHelper>();
+        return level;
+    }
+
+    GameObject Hole(string name, Type controller, Type brain, string tag)
+    {
+        var go = new GameObject(name) { tag = tag };
+        go.transform.SetParent(prefabs);
+        // The role controller is made in its Start, which must come before the hole's own Start.
+        go.AddComponent(controller);
+        var hole = (PlayerController)go.AddComponent(brain);
+        go.AddComponent<HeadInfoUI>();
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(1, 0.2f, 1);
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        new GameObject("skin").transform.SetParent(go.transform, false);
+        hole.targetSensor = Sensor(go, "TargetSensor", new Vector3(0, -3, 0), new Vector3(1, 8, 1));
+        hole.destroySensor = Sensor(go, "DestroySensor", new Vector3(0, -4, 0), Vector3.one);
+        hole.targetTags = new[] { "Item" };
+        hole.targetLayer = 9;
+        return go;
+    }
+
+    static SensorController Sensor(GameObject hole, string name, Vector3 center, Vector3 size)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(hole.transform, false);
+        var box = go.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.center = center;
+        box.size = size;
+        var sensor = go.AddComponent<SensorController>();
+        sensor.targetTags = new[] { "Item" };
+        return sensor;
+    }
+
+    /// <summary>An item of the city: eaten by holes of its level or above, worth its score.</summary>
+    public static GameObject Item(int level, int score, Vector3 position = default)
+    {
+        var go = new GameObject("Item") { tag = "Item" };
+        go.transform.position = position + new Vector3(0, 0.5f, 0);
+        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<MeshRenderer>();
+        var info = go.AddComponent<ItemInfo>();
+        info.eatLevel = level;
+        info.score = score;
+        return go;
+    }
+}
