@@ -57,6 +57,12 @@ public class Host
     {
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return true;
+        int needed = words[0] == "drag" ? 4 : words[0] == "click" || words[0] == "wait" ? 2 : 1;
+        if (words.Length < needed)
+        {
+            output.WriteLine("missing argument (try help)");
+            return true;
+        }
         try
         {
             switch (words[0])
@@ -73,8 +79,6 @@ public class Host
                 default: output.WriteLine("unknown command: " + words[0] + " (try help)"); break;
             }
         }
-        catch (ArgumentException) { output.WriteLine("missing argument (try help)"); }
-        catch (IndexOutOfRangeException) { output.WriteLine("missing argument (try help)"); }
         catch (FormatException) { output.WriteLine("not a number (try help)"); }
         return !Quit;
     }

@@ -188,9 +188,7 @@ public class ResourceHelper : Singleton<ResourceHelper>
         }
 
         bundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/" + assetBundleName);
-        cache = ResourceCache.AddBundelRef(bundle);
-        cacheBundles.Add(cache);
-        ResourceCache.AddBundelDepenRef(bundle, cacheBundles);
+        ResourceCache.AddBundelDepenRef(bundle, new List<ResourceCache.BundleCache>(cacheBundles));
         return bundle;
     }
 

@@ -437,9 +437,9 @@ public class AnimationAction : RoleAction
         {
             _controller._animator.CrossFade(animationName, transitionTime);
         }
-        else if (callback != null)
+        else
         {
-            callback(false);
+            OnActionEnd(false);
         }
     }
 

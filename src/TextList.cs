@@ -145,6 +145,14 @@ public class TextList : MonoBehaviour
     }
     public TextElem CreateTextControl(string str, Color color)
     {
-        return null;
+        GameObject go = new GameObject("Text", typeof(RectTransform));
+        TextElem elem = new TextElem();
+        elem.rect = go.GetComponent<RectTransform>();
+        elem.rect.SetParent(transform, false);
+        elem.text = go.AddComponent<Text>();
+        elem.text.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
+        elem.text.text = str;
+        elem.text.color = color;
+        return elem;
     }
 }

@@ -42,6 +42,14 @@ namespace UIExpand
 
         void LoadRes()
         {
+            GameObject prefab = Resources.Load<GameObject>(uiPath);
+            if (prefab == null)
+                return;
+            m_ui = Instantiate(prefab, trParent, false);
+            m_tr = m_ui.GetComponent<RectTransform>();
+            m_isLoaded = true;
+            m_ui.SetActive(m_isOn);
+            StartCoroutine(DelayInvoke(0));
         }
         IEnumerator DelayInvoke(float _time)
         {

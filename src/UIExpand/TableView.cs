@@ -96,9 +96,6 @@ namespace UIExpand
                     cellTemp._rectTransform.pivot = new Vector2(0f, 1f);
 
                     cellSize = cellTemp.GetCellSize();
-                    // The template itself is queued, so the first cell handed out is the template
-                    // component, before any clone is made.
-                    mCellsFreed.Enqueue(cellTemp);
                 }
                 content.pivot = new Vector2(0, 1);
                 _updateCellPositions();

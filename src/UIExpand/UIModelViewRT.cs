@@ -40,6 +40,21 @@ namespace UIExpand
 
         public void SetModel(int id)
         {
+            resId = id;
+            if (cam == null)
+            {
+                GameObject go = new GameObject("ModelViewCamera");
+                // Each view's camera stands apart, far from the scene, so it sees only its own model.
+                go.transform.position = new Vector3(rtList.Count * 100, -1000, 0);
+                cam = go.AddComponent<Camera>();
+                rtList.Add(go);
+            }
+            if (rtt == null)
+            {
+                rtt = new RenderTexture(RTSize, RTSize, 24);
+                cam.targetTexture = rtt;
+                img.texture = rtt;
+            }
         }
 
         private void UpdateViewRect()
@@ -79,6 +94,16 @@ namespace UIExpand
 
         public void SetViewObject(GameObject go)
         {
+            if (viewObject != null && viewObject != go)
+                Destroy(viewObject);
+            viewObject = go;
+            img.enabled = viewObject != null;
+            if (viewObject == null)
+                return;
+            viewObject.transform.SetParent(cam.transform, false);
+            SetViewRotate(rotY);
+            SetViewDist(dist);
+            SetViewScale(scaleRate);
         }
 
         private Vector2 beginDragPos = Vector2.zero;

@@ -103,7 +103,7 @@ namespace UIExpand {
             {
                 if (cellTemp == null)
                 {
-                    GameObject ob = Resources.Load<GameObject>(cellAssetPath);
+                    GameObject ob = GameObject.Instantiate(Resources.Load<GameObject>(cellAssetPath));
                     cellTemp = ob.GetComponent<TableViewCell>();
                     if (cellTemp == null)
                     {

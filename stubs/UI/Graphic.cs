@@ -26,7 +26,6 @@ namespace UnityEngine
         public Mesh mesh => m_Mesh;
         public void SetMesh(Mesh mesh) => m_Mesh = mesh;
         public void SetMaterial(Material material, Texture texture) => m_Material = material;
-        public Material GetMaterial() => m_Material;
         public void SetAlpha(float alpha) => m_Alpha = alpha;
         public float GetAlpha() => m_Alpha;
         public void Clear() { m_Mesh = null; m_Material = null; }
@@ -51,7 +50,6 @@ namespace UnityEngine.UI
         readonly List<int> m_Indices = new List<int>();
 
         public int currentVertCount => m_Positions.Count;
-        public int currentIndexCount => m_Indices.Count;
 
         public void Clear()
         {
@@ -164,7 +162,6 @@ namespace UnityEngine.UI
 
         [SerializeField] protected Material m_Material;
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         [NonSerialized] CanvasRenderer m_CanvasRenderer;
         [NonSerialized] Mesh m_Mesh;
         [NonSerialized] bool m_VertsDirty, m_MaterialDirty;
@@ -183,7 +180,6 @@ namespace UnityEngine.UI
             set { if (m_Material == value) return; m_Material = value; SetMaterialDirty(); }
         }
         public virtual Texture mainTexture => s_WhiteTexture;
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public RectTransform rectTransform => transform as RectTransform;
         public CanvasRenderer canvasRenderer
         {

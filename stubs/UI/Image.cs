@@ -10,7 +10,6 @@ namespace UnityEngine.UI
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;
-        [SerializeField] bool m_PreserveAspect;
         [SerializeField] float m_FillAmount = 1;
 
         public Sprite sprite
@@ -20,7 +19,6 @@ namespace UnityEngine.UI
         }
         /// <summary>Sliced and Tiled draw as Simple; Filled draws the left fillAmount of the image.</summary>
         public Type type { get { return m_Type; } set { m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; SetVerticesDirty(); } }
         public float fillAmount
         {
             get { return m_FillAmount; }
@@ -52,7 +50,6 @@ namespace UnityEngine.UI
                     uvMin = new Vector2(s.xMin / tex.x, s.yMin / tex.y);
                     uvMax = new Vector2(s.xMax / tex.x, s.yMax / tex.y);
                 }
-                if (m_PreserveAspect && s.height > 0 && r.height > 0) r = Fit(r, s.width / s.height, rectTransform.pivot);
             }
             if (m_Type == Type.Filled)
             {
@@ -63,23 +60,6 @@ namespace UnityEngine.UI
             AddQuad(vh, r.min, r.max, color, uvMin, uvMax);
         }
 
-        // The largest rectangle of the given aspect inside r, placed by the pivot.
-        static Rect Fit(Rect r, float aspect, Vector2 pivot)
-        {
-            if (aspect > r.width / r.height)
-            {
-                float h = r.width / aspect;
-                r.y += (r.height - h) * pivot.y;
-                r.height = h;
-            }
-            else
-            {
-                float w = r.height * aspect;
-                r.x += (r.width - w) * pivot.x;
-                r.width = w;
-            }
-            return r;
-        }
     }
 
     public class RawImage : MaskableGraphic
@@ -92,7 +72,6 @@ namespace UnityEngine.UI
             get { return m_Texture; }
             set { if (m_Texture == value) return; m_Texture = value; SetAllDirty(); }
         }
-        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; SetVerticesDirty(); } }
         public override Texture mainTexture => m_Texture != null ? m_Texture : s_WhiteTexture;
 
         protected override void OnPopulateMesh(VertexHelper vh)

@@ -105,7 +105,6 @@ namespace UnityEngine.UI
         public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public bool isFocused { get; private set; }
-        public int caretPosition { get { return m_Caret; } set { m_Caret = Mathf.Clamp(value, 0, m_Text.Length); } }
 
         /// <summary>Setting a different text fires onValueChanged.</summary>
         public string text

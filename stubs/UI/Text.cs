@@ -136,8 +136,7 @@ namespace UnityEngine.UI
 {
     public class Text : MaskableGraphic
     {
-        static Font s_DefaultFont;
-        static Font DefaultFont => s_DefaultFont ?? (s_DefaultFont = new Font("Arial"));
+        static Font DefaultFont => Resources.GetBuiltinResource<Font>("Arial.ttf");
 
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] Font m_Font = DefaultFont;
@@ -167,7 +166,6 @@ namespace UnityEngine.UI
         public int fontSize { get { return m_FontSize; } set { Set(ref m_FontSize, value); } }
         public TextAnchor alignment { get { return m_Alignment; } set { Set(ref m_Alignment, value); } }
         public float lineSpacing { get { return m_LineSpacing; } set { Set(ref m_LineSpacing, value); } }
-        public bool supportRichText { get { return m_RichText; } set { Set(ref m_RichText, value); } }
         /// <summary>All characters have the same box here, so this changes nothing in the layout.</summary>
         public bool alignByGeometry { get { return m_AlignByGeometry; } set { Set(ref m_AlignByGeometry, value); } }
         public HorizontalWrapMode horizontalOverflow { get { return m_HorizontalOverflow; } set { Set(ref m_HorizontalOverflow, value); } }

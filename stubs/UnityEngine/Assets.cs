@@ -61,6 +61,16 @@ namespace UnityEngine
             }
             return null;
         }
+
+        static readonly Dictionary<string, Font> s_Fonts = new Dictionary<string, Font>();
+        /// <summary>The engine's built-in assets: only its fonts are asked for, one Font per file name.</summary>
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            if (typeof(T) != typeof(Font)) return null;
+            string name = Path.GetFileNameWithoutExtension(path);
+            if (!s_Fonts.TryGetValue(name, out Font font)) s_Fonts[name] = font = new Font(name);
+            return font as T;
+        }
     }
 
     /// <summary>Reads one asset file of the project as the type asked for.</summary>

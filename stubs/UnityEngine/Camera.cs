@@ -24,11 +24,7 @@ namespace UnityEngine
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main => s_Enabled.Find(c => c != null && c.CompareTag("MainCamera"));
 
-        public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
         public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
-        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         /// <summary>The part of the screen (or target texture) drawn to, in 0..1.</summary>
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
         public RenderTexture targetTexture { get { return m_TargetTexture; } set { m_TargetTexture = value; } }

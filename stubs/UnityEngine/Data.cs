@@ -51,7 +51,6 @@ namespace UnityEngine
             Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteAll()
         {
             Values.Clear();

@@ -352,10 +352,8 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random s_Random = new System.Random();
-        public static void InitState(int seed) { s_Random = new System.Random(seed); }
         // Floats: both ends included. Ints: max excluded, and min when max is not above it.
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
         public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
-        public static float value => (float)s_Random.NextDouble();
     }
 }

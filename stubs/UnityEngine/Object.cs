@@ -321,7 +321,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
         public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time, -1);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invoke(this, methodName, time, repeatRate);
         public void CancelInvoke() => Engine.CancelInvoke(this, null);

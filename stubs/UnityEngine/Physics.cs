@@ -51,7 +51,6 @@ namespace UnityEngine
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
         public override Bounds bounds => Box(m_Center, new Vector3(m_Radius * 2, Math.Max(m_Height, m_Radius * 2), m_Radius * 2));
     }
 

@@ -23,12 +23,6 @@ namespace UnityEngine
         public ShadowCastingMode shadowCastingMode { get { return m_ShadowCastingMode; } set { m_ShadowCastingMode = value; } }
         public bool receiveShadows { get { return m_ReceiveShadows; } set { m_ReceiveShadows = value; } }
 
-        public Material sharedMaterial
-        {
-            get { return m_Materials.Length > 0 ? m_Materials[0] : null; }
-            set { SetFirst(value); }
-        }
-
         /// <summary>
         /// This renderer's own copy of its first material, made on the first read after a material
         /// was given (a new "Standard" one when it has none). Setting it gives the material as is.

@@ -49,7 +49,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { m_Handle = handle; }
         public string name => SceneManager.s_Names.TryGetValue(m_Handle, out string n) ? n : string.Empty;
         public int handle => m_Handle;
-        public bool IsValid() => SceneManager.s_Names.ContainsKey(m_Handle);
     }
 
     public static class SceneManager

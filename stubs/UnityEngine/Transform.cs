@@ -59,7 +59,6 @@ namespace UnityEngine
             Vector3 local = m_LocalRotation * Vector3.Scale(m_LocalScale, v);
             return m_Parent == null ? local : m_Parent.TransformVector(local);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         static Vector3 DivideScale(Vector3 v, Vector3 s) =>
             new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
 
@@ -123,14 +122,7 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent)
-                if (t == parent) return true;
-            return false;
-        }
 
-        public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
