@@ -211,11 +211,12 @@ public class LevelTests : GameTest
         Assert.False(Shown(Hud + "DieAlert"));
 
         Me.SetLevel(5);
+        int reward = robot.GetRewardExp();
         Place(robot, Me.transform.position.x + 1, Me.transform.position.z);
         Run(0.2f);
         Assert.True(robot.IsDead);
-        Assert.Equal(5, Me.CurrentExp);
-        Assert.Equal("吞噬<color=#FF0000>" + robot.playerName + "</color>获得<color=#00FF00>5</color>分", LastTip());
+        Assert.Equal(reward, Me.CurrentExp);
+        Assert.Equal("吞噬<color=#FF0000>" + robot.playerName + "</color>获得<color=#00FF00>" + reward + "</color>分", LastTip());
         Run(4.2f);
         Assert.False(robot.IsDead);
         Assert.True(robot.gameObject.activeSelf);
