@@ -108,11 +108,7 @@ namespace UnityEngine
                 foreach (Component c in go.m_Components.ToArray())
                 {
                     if (c.m_Destroyed || !(c is Behaviour b)) continue;
-                    if (now)
-                    {
-                        if (!b.m_Awoken) { b.m_Awoken = true; Call(b, "Awake", null); }
-                        if (b.m_Enabled && go.m_ActivatedState && !b.m_Destroyed) Call(b, "OnEnable", null);
-                    }
+                    if (now) Wake(b);
                     else
                     {
                         if (b.m_Enabled) Call(b, "OnDisable", null);
@@ -123,22 +119,22 @@ namespace UnityEngine
             foreach (Transform child in go.transform.m_Children.ToArray()) RefreshActivation(child.gameObject);
         }
 
+        // Awake once, then OnEnable while the behaviour is still enabled on an active object.
+        static void Wake(Behaviour b)
+        {
+            if (!b.m_Awoken) { b.m_Awoken = true; Call(b, "Awake", null); }
+            if (b.m_Enabled && !b.m_Destroyed && b.gameObject.m_ActivatedState) Call(b, "OnEnable", null);
+        }
+
         internal static void AwakeAdded(Component c)
         {
-            if (!(c is Behaviour b) || !c.gameObject.m_ActivatedState) return;
-            b.m_Awoken = true;
-            Call(b, "Awake", null);
-            if (b.m_Enabled && !b.m_Destroyed && b.gameObject.m_ActivatedState) Call(b, "OnEnable", null);
+            if (c is Behaviour b && c.gameObject.m_ActivatedState) Wake(b);
         }
 
         internal static void EnabledChanged(Behaviour b)
         {
             if (!b.gameObject.m_ActivatedState || b.m_Destroyed) return;
-            if (b.m_Enabled)
-            {
-                if (!b.m_Awoken) { b.m_Awoken = true; Call(b, "Awake", null); }
-                Call(b, "OnEnable", null);
-            }
+            if (b.m_Enabled) Wake(b);
             else Call(b, "OnDisable", null);
         }
 
