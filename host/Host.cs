@@ -1,8 +1,9 @@
 // The Unity player's part, standing in for the engine's own player: it sets up the boot scene
 // (a GameMain object, UI/Canvas and Main Camera), runs frames, and hands a finger's clicks and
 // drags to the UI. Each of the game's scenes holds its own canvas and camera; the scenes are not
-// written, so the host keeps its canvas and camera across loads and empties the canvas when a
-// scene replaces the last one, as that scene's fresh canvas would be.
+// written, so the host keeps its canvas and camera across loads, empties the canvas and takes the
+// last scene's parts off the camera when a scene replaces the last one, as that scene's fresh
+// canvas and camera would be, and builds what the Level/Game scene holds (LevelScene).
 using System;
 using System.Globalization;
 using System.IO;
@@ -18,6 +19,9 @@ public class Host
     public const float FrameTime = 1f / 30;
     readonly TextWriter output;
     RectTransform canvas;
+
+    /// <summary>The objects of the Level/Game scene last loaded.</summary>
+    public LevelScene Level { get; private set; }
 
     public bool Quit { get; private set; }
 
@@ -44,8 +48,10 @@ public class Host
         Object.DontDestroyOnLoad(new GameObject("EventSystem", typeof(EventSystem)));
         SceneManager.sceneLoaded += (scene, mode) =>
         {
-            if (mode == LoadSceneMode.Single)
-                foreach (Transform child in canvas) Object.DestroyImmediate(child.gameObject);
+            if (mode != LoadSceneMode.Single) return;
+            foreach (Transform child in canvas) Object.DestroyImmediate(child.gameObject);
+            foreach (MonoBehaviour part in camera.GetComponents<MonoBehaviour>()) Object.DestroyImmediate(part);
+            if (scene.name == "Level/Game") Level = LevelScene.Build();
         };
 
         new GameObject("GameMain", typeof(GameMain));
@@ -87,7 +93,7 @@ public class Host
         "click PATH          click the UI object at PATH below UI/Canvas (see show)\n" +
         "drag PATH DX DY     drag it by DX, DY screen pixels\n" +
         "wait SECONDS        let the game run that long\n" +
-        "show                list the active UI: path, text, sprite, toggle state\n" +
+        "show                list the active UI (path, text, sprite, toggle state) and the music\n" +
         "help                this list\n" +
         "quit                stop";
 
@@ -161,11 +167,13 @@ public class Host
         Engine.Step(FrameTime);
     }
 
-    /// <summary>One line per active object below UI/Canvas: path, text, sprite and toggle state.</summary>
+    /// <summary>One line per active object below UI/Canvas: path, text, sprite and toggle state; then the music playing.</summary>
     public string Show()
     {
         var sb = new StringBuilder();
         foreach (Transform child in canvas) ShowTree(child, child.name, sb);
+        AudioSource music = GameObject.Find("Audios/AudioBGM")?.GetComponent<AudioSource>();
+        if (music != null && music.isPlaying) sb.Append("music: ").AppendLine(music.clip.name);
         return sb.ToString();
     }
 

@@ -221,6 +221,7 @@ public class SkinUI : UIBase<SkinUI>
                 unlockBtn.gameObject.SetActive(false);
 
                 UpdateMoney();
+                UIBase<LoginUI>.GetInstance().UpdateMoney();
 
                 TipsManager.GetInstance().ShowTips("购买" + data.Name + "成功", 200.0f, 3.0f);
             }

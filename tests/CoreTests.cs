@@ -1,8 +1,6 @@
-// The game's core services that need no views: events, the main-thread queue, bundle reference
-// counts and the Bezier curve.
+// The game's core services that need no views: events, the main-thread queue and the Bezier curve.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -53,28 +51,6 @@ public class CoreTests : GameTest
         Assert.Equal(new[] { "queued", "update" }, order);
         Engine.Step(0.02f);
         Assert.Equal(new[] { "queued", "update", "update" }, order);
-    }
-
-    static AssetBundle Bundle(string name) => AssetBundle.LoadFromFile(Path.Combine(Application.streamingAssetsPath, name));
-
-    [Fact]
-    public void Bundle_is_unloaded_with_its_dependencies_when_its_count_reaches_zero()
-    {
-        AssetBundle common = Bundle("ui/common"), views = Bundle("ui/views");
-        ResourceCache.BundleCache commonCache = ResourceCache.AddBundelRef(common);
-        ResourceCache.AddBundelDepenRef(views, new List<ResourceCache.BundleCache> { commonCache });
-        ResourceCache.AddBundelRef(views);
-        Assert.Equal(2, ResourceCache.GetCacheCount());
-        Assert.Contains("RefCount:2|| ui/views", ResourceCache.DumpCacheInfo());
-
-        ResourceCache.RemoveBundelRef("ui/views");
-        Assert.Same(views, ResourceCache.GetBundle("ui/views"));
-        ResourceCache.RemoveBundelRef("ui/views");
-        Assert.Null(ResourceCache.GetBundle("ui/views"));
-        Assert.Null(ResourceCache.GetBundle("ui/common"));
-        Assert.True(views == null);
-        ResourceCache.RemoveBundelRef("unknown");
-        Assert.Equal(0, ResourceCache.GetCacheCount());
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// The level jobs (J14-J23): rounds started from the menu over the scene's objects (LevelScene).
+// The level jobs (J14-J23): rounds started from the menu over the scene's objects, which the host
+// builds (LevelScene).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,20 +14,20 @@ public class LevelTests : GameTest
     static LevelManager Manager => LevelManager.Instance;
     static PlayerController Me => LevelManager.Instance.CurSelfHole;
 
-    /// <summary>Starts a round of the mode from the menu; the scene's objects appear when it loads.</summary>
+    /// <summary>Starts a round of the mode from the menu, with no items but those a test places;
+    /// setup changes the scene's objects, which the host builds when the scene loads.</summary>
     void Play(string modeButton, int enemies = 2, Action<LevelScene> setup = null, string boost = null)
     {
+        LevelScene.robots = enemies;
+        LevelScene.itemsPerPoint = 0;
         Boot();
-        SceneManager.sceneLoaded += (scene, mode) =>
-        {
-            if (scene.name != "Level/Game") return;
-            level = LevelScene.Build(enemies);
-            setup?.Invoke(level);
-        };
+        if (setup != null)
+            SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Level/Game") setup(host.Level); };
         Click("LoginUI/Panel/" + modeButton);
         if (boost != null) Click("StartReadyUI/Panel/" + boost);
         Click("StartReadyUI/Panel/startBtn");
         Run(1);
+        level = host.Level;
         robots = Manager.holesContainer.FindAll(h => !h.isPlayer);
     }
 

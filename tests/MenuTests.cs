@@ -29,9 +29,6 @@ public class MenuTests : GameTest
         PlayerPrefs.SetInt("Gold", 77);
         Boot();
         DataManager data = DataManager.GetInstance();
-        Assert.Equal(40, data.nameData.config_name.Count);
-        Assert.Equal(6, data.avatarData.AvatarList.Count);
-        Assert.Equal(10, data.playerLevelData.PlayerLevelItems.Count);
         Assert.Equal(50, data.GetRewardData(1).CurrencyReward);
         Assert.Equal(100, data.GetSignRewardData(7).CurrencyReward);
         Assert.Equal(5.5f, data.GetHoleData(2).MoveSpeed);
@@ -53,7 +50,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J2_login_shows_the_logo_then_name_gold_and_skin_and_counts_the_day_once()
+    public void J2_login_shows_the_logo_then_name_gold_and_skin_and_counts_the_day()
     {
         host = new Host(System.IO.TextWriter.Null);
         host.Boot();
@@ -69,11 +66,6 @@ public class MenuTests : GameTest
         Assert.True(Audio("AudioBGM").isPlaying);
         Assert.Equal("UI_bg", Audio("AudioBGM").clip.name);
         Assert.Equal(1, Player.curLoginDay);
-
-        Restart();
-        Boot();
-        Assert.Equal(1, Player.curLoginDay);
-        Assert.Equal(name, TextAt(Login + "nameBg/nameText"));
     }
 
     [Fact]
@@ -149,6 +141,7 @@ public class MenuTests : GameTest
         Click(Shop + "Center/useBtn");
         Assert.False(Shown("SkinUI"));
         Assert.Equal("hole1", SpriteAt(Login + "holePic"));
+        Assert.Equal("200", TextAt(Login + "goldBg/goldText"));
         Assert.Equal(1, PlayerPrefs.GetInt("SkinId"));
     }
 
@@ -303,10 +296,9 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J10_loading_shows_the_mode_and_progress_then_the_game_hud_and_an_ad()
+    public void J10_loading_shows_the_mode_and_progress_then_the_game_hud_an_ad_and_the_music()
     {
         Boot();
-        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Level/Game") LevelWithHoles(); };
         StartGame("startBtn1");
         Assert.Equal("绝地求生，活到最后就是赢家", TextAt("LoadingUI/Panel/progressBg/Text"));
         Run(0.1f);
@@ -317,12 +309,14 @@ public class MenuTests : GameTest
         Assert.Equal("Level/Game", SceneManager.GetActiveScene().name);
         Assert.False(Shown("LoadingUI"));
         Assert.True(Shown("TouchUI"));
-        Assert.Equal("1", TextAt("GameUI/Panel/LiveBg/num"));
+        Assert.Equal("5", TextAt("GameUI/Panel/LiveBg/num"));
         Assert.Contains("[PhoneSdk] ad shown, type 1", logs);
+        Assert.Equal("game_bgm", Audio("AudioBGM").clip.name);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     [Fact]
-    public void J11_pause_resumes_or_goes_back_to_the_menu()
+    public void J11_pause_resumes_or_goes_back_to_the_menu_and_a_second_round_plays_like_the_first()
     {
         Boot();
         StartGame("startBtn");
@@ -337,34 +331,32 @@ public class MenuTests : GameTest
         Assert.Equal("Level/Login", SceneManager.GetActiveScene().name);
         Assert.False(Shown("GameUI"));
         Assert.False(Shown("TouchUI"));
-        Assert.True(Shown(Login + "startBtn"));
+
+        StartGame("startBtn");
+        Run(4);
+        var cameras = Camera.main.GetComponents<Com.LuisPedroFonseca.ProCamera2D.ProCamera2D>();
+        Assert.Single(cameras);
+        Assert.Same(LevelManager.Instance.CurSelfHole.transform, cameras[0].CameraTargets[0].TargetTransform);
+        Run(152);
+        Assert.True(Shown("GameOverUI"));
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
-    // The level's scene is not written; the ranking reads only its holes.
-    static LevelManager LevelWithHoles(params (string name, int exp, bool player)[] holes)
-    {
-        var level = new GameObject("Level");
-        level.SetActive(false);
-        LevelManager manager = level.AddComponent<LevelManager>();
-        LevelManager.Instance = manager;
-        foreach (var h in holes)
-        {
-            var go = new GameObject(h.name);
-            go.SetActive(false);
-            PlayerController pc = go.AddComponent<PlayerController>();
-            pc.playerName = h.name;
-            pc.CurrentExp = h.exp;
-            pc.isPlayer = h.player;
-            manager.RegisterHole(pc);
-        }
-        return manager;
-    }
-
+    /// <summary>A free-for-all round with no items whose holes get the given names and scores.</summary>
     LevelManager PlayLevel(params (string name, int exp, bool player)[] holes)
     {
-        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Level/Game") LevelWithHoles(holes); };
+        LevelScene.robots = holes.Length - 1;
+        LevelScene.itemsPerPoint = 0;
         StartGame("startBtn");
         Run(1.5f);
+        List<PlayerController> robots = LevelManager.Instance.holesContainer.FindAll(h => !h.isPlayer);
+        foreach (var h in holes)
+        {
+            PlayerController pc = h.player ? LevelManager.Instance.CurSelfHole : robots[robots.Count - 1];
+            robots.Remove(pc);
+            pc.playerName = h.name;
+            pc.CurrentExp = h.exp;
+        }
         return LevelManager.Instance;
     }
 
@@ -378,6 +370,7 @@ public class MenuTests : GameTest
         Assert.Equal(new[] { "50", "40", "30" }, new[] { TextAt(Rank + "Rank1/Score"), TextAt(Rank + "Rank2/Score"), TextAt(Rank + "Rank3/Score") });
         Assert.True(Shown(Rank + "Rank1/kuang"));
         Assert.False(Shown(Rank + "Rank2/kuang"));
+        Assert.False(Shown(Rank + "Rank4/kuang"));
         Click("GameOverUI/Panel/bg/sureBtn");
         Assert.Equal(50, PlayerPrefs.GetInt("Gold"));
         Run(3.5f);

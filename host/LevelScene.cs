@@ -1,7 +1,8 @@
 // What the Level/Game scene holds (the scene itself is not written): the level manager with its
 // spawn points and weighted robot prefabs, the holes' prefabs with their sensors and skin child,
-// items, the enemy arrows, a moving shapes' path, the camera's follow and see-through parts and
-// the HUD's float panel. Tests start a round from the menu; the scene is built when it loads.
+// the city's items of levels 1 to 3 around each spawn point, the enemy arrows, a road with its
+// car, the camera's follow and see-through parts and the HUD's float panel. The host builds it
+// when Level/Game loads.
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,15 +12,19 @@ using SWS;
 
 public class LevelScene
 {
+    /// <summary>The robots and the items around each spawn point of the rounds to come.</summary>
+    public static int robots = 4, itemsPerPoint = 8;
+    static readonly int[] itemLevels = { 1, 2, 1, 3, 1, 2, 1, 3 };
+
     public LevelManager manager;
-    public GameObject normalRobot, hardRobot, car;
+    public GameObject normalRobot, hardRobot;
     public EnemyPositionMonitor monitor;
     public MoveShapeManager shapes;
-    public PathManager road;
-    public Transform prefabs;
+    Transform prefabs;
 
-    public static LevelScene Build(int enemies)
+    public static LevelScene Build()
     {
+        int enemies = robots;
         var level = new LevelScene();
         level.prefabs = new GameObject("Prefabs").transform;
         level.prefabs.gameObject.SetActive(false);
@@ -47,6 +52,12 @@ public class LevelScene
         {
             manager.createPositions[i] = new GameObject("Create" + i).transform;
             manager.createPositions[i].position = new Vector3(40 * i, 0, 0);
+            for (int j = 0; j < itemsPerPoint; j++)
+            {
+                int itemLevel = itemLevels[j % itemLevels.Length];
+                double angle = j * 2 * Math.PI / itemsPerPoint;
+                Item(itemLevel, 3 * itemLevel * itemLevel, manager.createPositions[i].position + 2.5f * new Vector3((float)Math.Cos(angle), 0, (float)Math.Sin(angle)));
+            }
         }
         manager.enemySpawnConfig.Add(new LevelManager.SpawnWeightConfig
         {
@@ -79,19 +90,19 @@ public class LevelScene
             level.monitor.instanceList.Add(arrow);
         }
 
-        level.road = new GameObject("Road").AddComponent<PathManager>();
-        level.road.waypoints = new Transform[3];
+        var road = new GameObject("Road").AddComponent<PathManager>();
+        road.waypoints = new Transform[3];
         for (int i = 0; i < 3; i++)
         {
-            level.road.waypoints[i] = new GameObject("Waypoint" + i).transform;
-            level.road.waypoints[i].SetParent(level.road.transform);
-            level.road.waypoints[i].position = new Vector3(-100 + 10 * i, 0, -100);
+            road.waypoints[i] = new GameObject("Waypoint" + i).transform;
+            road.waypoints[i].SetParent(road.transform);
+            road.waypoints[i].position = new Vector3(-100 + 10 * i, 0, -100);
         }
-        level.car = Item(1, 5);
-        level.car.transform.SetParent(level.prefabs);
+        GameObject car = Item(1, 5);
+        car.transform.SetParent(level.prefabs);
         level.shapes = new GameObject("MoveShapeManager").AddComponent<MoveShapeManager>();
-        level.shapes.CarPrefabs = new[] { level.car };
-        level.shapes.CarPaths = new[] { level.road };
+        level.shapes.CarPrefabs = new[] { car };
+        level.shapes.CarPaths = new[] { road };
         level.shapes.CarCounts = new[] { 1 };
 
         GameObject camera = Camera.main.gameObject;
