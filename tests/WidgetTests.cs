@@ -331,11 +331,17 @@ public class WidgetTests : GameTest
     [Fact]
     public void A_model_view_shows_its_model_through_a_camera_and_texture_that_its_destruction_frees()
     {
-        var go = new GameObject("view", typeof(RectTransform));
-        go.SetActive(false);
-        new GameObject("RawImage", typeof(RectTransform), typeof(RawImage)).transform.SetParent(go.transform);
-        var view = go.AddComponent<UIModelViewRT>();
-        go.SetActive(true);
+        static UIModelViewRT View()
+        {
+            var root = new GameObject("view", typeof(RectTransform));
+            root.SetActive(false);
+            new GameObject("RawImage", typeof(RectTransform), typeof(RawImage)).transform.SetParent(root.transform);
+            var added = root.AddComponent<UIModelViewRT>();
+            root.SetActive(true);
+            return added;
+        }
+        UIModelViewRT view = View();
+        GameObject go = view.gameObject;
         RawImage image = go.GetComponentInChildren<RawImage>();
         Camera cam = UIModelViewRT.rtList[0].GetComponent<Camera>();
         Assert.Same(cam.targetTexture, image.texture);
@@ -356,6 +362,13 @@ public class WidgetTests : GameTest
         Engine.Step(Host.FrameTime);
         Assert.True(cam == null);
         Assert.Empty(UIModelViewRT.rtList);
+
+        // A camera made after another view is freed keeps clear of the cameras still in use.
+        UIModelViewRT first = View(), second = View();
+        Object.Destroy(first.gameObject);
+        Engine.Step(Host.FrameTime);
+        View();
+        Assert.NotEqual(UIModelViewRT.rtList[0].transform.position, UIModelViewRT.rtList[1].transform.position);
 
         // The plain view keeps its model in the panel, before the panel's own camera.
         var panel = new GameObject("panel", typeof(RectTransform));

@@ -42,10 +42,7 @@ namespace UIExpand
 
         void LoadRes()
         {
-            GameObject prefab = Resources.Load<GameObject>(uiPath);
-            if (prefab == null)
-                return;
-            m_ui = Instantiate(prefab, trParent, false);
+            m_ui = Instantiate(Resources.Load<GameObject>(uiPath), trParent, false);
             m_tr = m_ui.GetComponent<RectTransform>();
             m_isLoaded = true;
             m_ui.SetActive(m_isOn);

@@ -82,10 +82,10 @@ namespace UIExpand
         public void SetViewObject(GameObject go)
         {
             if (viewObject != null && viewObject != go)
+            {
                 Destroy(viewObject);
+            }
             viewObject = go;
-            if (viewObject == null)
-                return;
             viewObject.transform.SetParent(rectTransform, false);
             SetViewRotate(rotY);
             SetViewDist(-dist);

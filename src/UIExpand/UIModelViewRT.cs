@@ -44,8 +44,9 @@ namespace UIExpand
             if (cam == null)
             {
                 GameObject go = new GameObject("ModelViewCamera");
-                // Each view's camera stands apart, far from the scene, so it sees only its own model.
-                go.transform.position = new Vector3(rtList.Count * 100, -1000, 0);
+                // 每个视图的相机远离场景并排放在最后一个之后，只拍到自己的模型
+                float x = rtList.Count == 0 ? 0 : rtList[rtList.Count - 1].transform.position.x + 100;
+                go.transform.position = new Vector3(x, -1000, 0);
                 cam = go.AddComponent<Camera>();
                 rtList.Add(go);
             }
@@ -95,11 +96,11 @@ namespace UIExpand
         public void SetViewObject(GameObject go)
         {
             if (viewObject != null && viewObject != go)
+            {
                 Destroy(viewObject);
+            }
             viewObject = go;
-            img.enabled = viewObject != null;
-            if (viewObject == null)
-                return;
+            img.enabled = true;
             viewObject.transform.SetParent(cam.transform, false);
             SetViewRotate(rotY);
             SetViewDist(dist);
