@@ -165,10 +165,8 @@ namespace UnityEngine.UI
         public Font font { get { return m_Font; } set { if (m_Font == value) return; m_Font = value; SetAllDirty(); } }
         public int fontSize { get { return m_FontSize; } set { Set(ref m_FontSize, value); } }
         public TextAnchor alignment { get { return m_Alignment; } set { Set(ref m_Alignment, value); } }
-        public float lineSpacing { get { return m_LineSpacing; } set { Set(ref m_LineSpacing, value); } }
         /// <summary>All characters have the same box here, so this changes nothing in the layout.</summary>
         public bool alignByGeometry { get { return m_AlignByGeometry; } set { Set(ref m_AlignByGeometry, value); } }
-        public HorizontalWrapMode horizontalOverflow { get { return m_HorizontalOverflow; } set { Set(ref m_HorizontalOverflow, value); } }
         /// <summary>Lines past the bottom are kept either way.</summary>
         public VerticalWrapMode verticalOverflow { get { return m_VerticalOverflow; } set { Set(ref m_VerticalOverflow, value); } }
         public TextGenerator cachedTextGenerator => m_TextCache ?? (m_TextCache = new TextGenerator());

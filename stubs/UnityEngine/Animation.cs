@@ -18,8 +18,6 @@ namespace UnityEngine
         [SerializeField] internal string m_Name;
         [SerializeField] internal AnimationClip m_Clip;
 
-        public string name => m_Name;
-        public AnimationClip clip => m_Clip;
         public float length => m_Clip != null ? m_Clip.length : 0;
     }
 
@@ -54,7 +52,6 @@ namespace UnityEngine
             return true;
         }
 
-        public bool isPlaying => m_Current != null && isActiveAndEnabled && Time.time < m_End;
     }
 
     public struct AnimatorStateInfo

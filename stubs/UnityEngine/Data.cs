@@ -78,11 +78,9 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             m_Request = s_Client.GetStringAsync(url);
         }
 
-        public string url { get; }
         public bool isDone => m_Request.IsCompleted;
         public override bool keepWaiting => !isDone;
         public string text => m_Request.IsCompletedSuccessfully ? m_Request.Result : string.Empty;

@@ -72,7 +72,6 @@ namespace UnityEngine
             get { return m_IsKinematic; }
             set { m_IsKinematic = value; if (value) m_Velocity = Vector3.zero; }
         }
-        public Vector3 velocity { get { return m_Velocity; } set { m_Velocity = value; m_Sleeping = false; } }
         /// <summary>Asleep when the last physics step did not move it.</summary>
         public bool IsSleeping() => m_Sleeping;
         public void WakeUp() => m_Sleeping = false;
@@ -89,18 +88,7 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        /// <summary>The hit rigidbody's transform, else the collider's.</summary>
-        public Transform transform
-        {
-            get
-            {
-                if (collider == null) return null;
-                Rigidbody body = collider.attachedRigidbody;
-                return body != null ? body.transform : collider.transform;
-            }
-        }
     }
 
     public struct LayerMask
@@ -133,7 +121,7 @@ namespace UnityEngine
             {
                 if (!c.IsLive || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 if (RayBox(origin, direction, c.bounds, out float t) && t <= maxDistance)
-                    hits.Add(new RaycastHit { collider = c, point = origin + direction * t, distance = t });
+                    hits.Add(new RaycastHit { collider = c, distance = t });
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));
             return hits.ToArray();

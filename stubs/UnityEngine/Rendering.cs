@@ -66,8 +66,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_SharedMesh;
 
-        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
-
         /// <summary>Copies the mesh as posed now; with no bones, that is the shared mesh itself.</summary>
         public void BakeMesh(Mesh mesh) => MeshFilter.Copy(m_SharedMesh, mesh);
     }
@@ -76,8 +74,6 @@ namespace UnityEngine
     {
         [SerializeField] Mesh m_SharedMesh;
         Mesh m_Own;
-
-        public Mesh sharedMesh { get { return m_SharedMesh; } set { m_SharedMesh = value; } }
 
         /// <summary>This filter's own copy of its mesh, made on the first read (a new empty mesh when none).</summary>
         public Mesh mesh

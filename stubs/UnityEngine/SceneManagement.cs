@@ -48,7 +48,6 @@ namespace UnityEngine.SceneManagement
         internal readonly int m_Handle;
         internal Scene(int handle) { m_Handle = handle; }
         public string name => SceneManager.s_Names.TryGetValue(m_Handle, out string n) ? n : string.Empty;
-        public int handle => m_Handle;
     }
 
     public static class SceneManager

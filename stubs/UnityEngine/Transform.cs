@@ -37,7 +37,6 @@ namespace UnityEngine
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
@@ -70,7 +69,6 @@ namespace UnityEngine
         public void LookAt(Transform target) => LookAt(target.position);
 
         public Transform parent { get { return m_Parent; } set { SetParent(value, true); } }
-        public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
@@ -88,6 +86,8 @@ namespace UnityEngine
                 if (t == this) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
+            Transform root = this;
+            while (root.m_Parent != null) root = root.m_Parent;
             int scene = root.gameObject.m_Scene;
             m_Parent?.m_Children.Remove(this);
             m_Parent = newParent;
@@ -214,17 +214,6 @@ namespace UnityEngine
                 Vector2 d = value - offsetMin;
                 m_SizeDelta -= d;
                 m_AnchoredPosition += Vector2.Scale(d, Vector2.one - m_Pivot);
-                Changed();
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get { return m_AnchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot); }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                m_SizeDelta += d;
-                m_AnchoredPosition += Vector2.Scale(d, m_Pivot);
                 Changed();
             }
         }
