@@ -29,6 +29,7 @@ public class LevelTests : GameTest
         Run(1);
         level = host.Level;
         robots = Manager.holesContainer.FindAll(h => !h.isPlayer);
+        Assert.DoesNotContain(logs, l => l.StartsWith("Exception"));
     }
 
     /// <summary>Runs until the ready countdown is over and the holes may move.</summary>
