@@ -24,7 +24,6 @@ public class LevelScene
 
     public static LevelScene Build()
     {
-        int enemies = robots;
         var level = new LevelScene();
         level.prefabs = new GameObject("Prefabs").transform;
         level.prefabs.gameObject.SetActive(false);
@@ -45,10 +44,10 @@ public class LevelScene
         manager.firstAlarmTime = 60;
         manager.secondAlarmTime = 30;
         manager.lenghtOfAlarmTimeMenuShow = 3;
-        manager.enemyCount = enemies;
+        manager.enemyCount = robots;
         manager.playerPrefab = player;
-        manager.createPositions = new Transform[enemies + 1];
-        for (int i = 0; i <= enemies; i++)
+        manager.createPositions = new Transform[robots + 1];
+        for (int i = 0; i <= robots; i++)
         {
             manager.createPositions[i] = new GameObject("Create" + i).transform;
             manager.createPositions[i].position = new Vector3(40 * i, 0, 0);

@@ -364,7 +364,8 @@ public class WidgetTests : GameTest
         Assert.Empty(UIModelViewRT.rtList);
 
         // A camera made after another view is freed keeps clear of the cameras still in use.
-        UIModelViewRT first = View(), second = View();
+        UIModelViewRT first = View();
+        View();
         Object.Destroy(first.gameObject);
         Engine.Step(Host.FrameTime);
         View();
