@@ -83,6 +83,8 @@ public class LevelScene
             var arrow = new GameObject("Arrow" + i, typeof(RectTransform)).AddComponent<EnemyMonitorItem>();
             arrow.transform.SetParent(floatPanel.transform, false);
             arrow.arrow = arrow.gameObject.AddComponent<Image>();
+            arrow.icon = new GameObject("Icon", typeof(RectTransform)).AddComponent<Image>();
+            arrow.icon.transform.SetParent(arrow.transform, false);
             arrow.directionItem = new GameObject("Direction", typeof(RectTransform)).transform;
             arrow.directionItem.SetParent(arrow.transform, false);
             arrow.configs = new[] { new EnemyMonitorItem.MonitorConfig { type = PositionMonitorTargetType.Enemy, arrow = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero) } };

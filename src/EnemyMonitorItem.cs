@@ -37,6 +37,7 @@ public class EnemyMonitorItem : MonoBehaviour
                 if (config.type == type)
                 {
                     arrow.sprite = config.arrow;
+                    icon.sprite = config.icon;
                     break;
                 }
             }

@@ -79,7 +79,7 @@ public class LevelManager : MonoBehaviour
 
     void Start()
     {
-        NameCfg = Singleton<DataManager>.GetInstance().nameData.config_name;
+        NameCfg = new List<string>(Singleton<DataManager>.GetInstance().nameData.config_name);
 
         isStart = false;
         roundTimer = 0;
@@ -281,6 +281,8 @@ public class LevelManager : MonoBehaviour
             deadNum++;
             UIBase<GameUI>.GetInstance().UpdateLiveNum();
 
+            if (isGameOver)
+                return;
             if (curSelfHole.IsDead)
             {
                 GameOver();
@@ -369,7 +371,7 @@ public class LevelManager : MonoBehaviour
         {
             var enemyName = GetRandomName();
             float propotion = Random.Range(0.00f, 1.00f);
-            var enemyPrefab = enemyPrefabs.Find(x => propotion <= x.propability).prefab;
+            var enemyPrefab = (enemyPrefabs.Find(x => propotion <= x.propability) ?? enemyPrefabs[enemyPrefabs.Count - 1]).prefab;
             CreateEnemyBlackHole(GetRandomIndex(), enemyPrefab, enemyName, canRevive);
         }
     }
@@ -403,9 +405,9 @@ public class LevelManager : MonoBehaviour
     {
         if (Singleton<DataManager>.GetInstance().nameData == null)
             return "Debug Name";
-        int randomIndex = Random.Range(0, Singleton<DataManager>.GetInstance().nameData.config_name.Count);
+        int randomIndex = Random.Range(0, this.NameCfg.Count);
         string result = this.NameCfg[randomIndex];
-        Singleton<DataManager>.GetInstance().nameData.config_name.RemoveAt(randomIndex);
+        this.NameCfg.RemoveAt(randomIndex);
         return result;
     }
 
@@ -452,9 +454,10 @@ public class LevelManager : MonoBehaviour
     public void RemoveUnusedItem()
     { 
         int itemCount = removedIndex.Count;
-        for (int i = 0; i < itemCount; i++)
+        for (int i = itemCount - 1; i >= 0; i--)
         {
             elementContainer.RemoveAt(removedIndex[i]);
         }
+        removedIndex.Clear();
     }
 }

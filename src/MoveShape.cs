@@ -27,7 +27,8 @@ public class MoveShape : MonoBehaviour {
             SplineMove = gameObject.AddComponent<splineMove>();
         }
         
-        SplineMove.speed = Speed;
+        if (Speed > 0)
+            SplineMove.speed = Speed;
         SplineMove.startPoint = StartPoint;
         SplineMove.reverse = IsReverse;
         SplineMove.onStart = IsOnStart;

@@ -88,7 +88,7 @@ public class MoveShapeManager : MonoBehaviour {
         int index = Random.Range(0, pm.Length);
         var path = pm[index];
         ms.SplineMove.SetPath(path);
-        ms.SplineMove.startPoint = Random.Range(0, path.waypoints.Length - 1);
+        ms.SplineMove.startPoint = Random.Range(0, path.waypoints.Length);
         ms.SplineMove.loopType = splineMove.LoopType.loop;
 
         if (isMove)

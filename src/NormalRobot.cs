@@ -24,9 +24,9 @@ public class NormalRobot : BaseRobot {
                 var p = this.transform.position;
                 t.y = p.y;
                 SetDirection(t - p);
-                this.transform.position = t;
                 t.x = Mathf.Clamp(t.x, -142f, 142f);
                 t.z = Mathf.Clamp(t.z, -142f, 142f);
+                this.transform.position = t;
                 if (changeTargetTimer - Time.time < 0) {
                     target = null;
                     ReleaseCloseTarget();

@@ -58,7 +58,6 @@ public class TouchUI : UIBase<TouchUI>
         {
             joystickBg.gameObject.SetActive(true);
             joystickBg.position = data.position * (GameManager.cameraScale);
-            joystickBg.position = data.position;
         }
     }
 

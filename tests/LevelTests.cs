@@ -57,6 +57,7 @@ public class LevelTests : GameTest
         Play("startBtn");
         Assert.Equal(150, Manager.oneRoundTime);
         Assert.Equal(3, Manager.holesContainer.Count);
+        Assert.Equal(40, DataManager.GetInstance().nameData.config_name.Count);
         Assert.False(Manager.isStart);
         Go();
         Assert.True(Manager.isStart);
@@ -124,6 +125,8 @@ public class LevelTests : GameTest
         Assert.True(Manager.isGameOver);
         Assert.Equal("失败", TextAt("MessageBoxUI/Panel/Title"));
         Assert.Contains("当前第3名", TextAt("MessageBoxUI/Panel/Text"));
+        robots[0].ItemDie();
+        Assert.Single(logs.FindAll(l => l == "[PhoneSdk] ad shown, type 2"));
         Run(6);
         Assert.True(Me.IsDead);
         Assert.Equal(0, Player.gold);
@@ -150,6 +153,15 @@ public class LevelTests : GameTest
         Assert.InRange(Me.transform.position.x - start.x, -0.01f, 0.01f);
         Run(0.5f);
         Assert.InRange(Me.transform.position.z - start.z, 1.5f, 2.2f);
+
+        GameManager.cameraScale = 2;
+        start = Me.transform.position;
+        host.Drag("TouchUI/LeftPanel", -100, 0);
+        Run(0.5f);
+        Assert.InRange(Me.transform.position.z - start.z, 1.5f, 2.2f);
+        Assert.InRange(Me.transform.position.x - start.x, -0.01f, 0.01f);
+        TouchUI.GetInstance().ShowJoystickOnly(true);
+        Assert.False(Shown("TouchUI/RightPanel"));
     }
 
     [Fact]
@@ -265,6 +277,36 @@ public class LevelTests : GameTest
     }
 
     [Fact]
+    public void J18_a_hard_robot_that_does_not_attack_chases_the_closest_item()
+    {
+        Play("startBtn", 1, l =>
+        {
+            l.manager.enemySpawnConfig[0].enemyConfig = new[] { new LevelManager.EnemyConfig { prefab = l.hardRobot, weight = 1 } };
+            l.hardRobot.GetComponent<HardRobot>().attackWeight = 0;
+        });
+        Place(robots[0], 0, 50);
+        Place(Me, 200, 200);
+        GameObject near = LevelScene.Item(1, 3, new Vector3(10, 0, 50));
+        Go();
+        Run(2.5f);
+        Assert.True(near == null);
+    }
+
+    [Fact]
+    public void J18_items_recorded_out_of_reach_are_dropped_from_the_list_once()
+    {
+        Play("startBtn2");
+        var placed = new List<ItemInfo>();
+        for (int i = 0; i < 4; i++) placed.Add(LevelScene.Item(3, 5, new Vector3(50 + 5 * i, 0, 50)).GetComponent<ItemInfo>());
+        Run(0.1f);
+        List<ItemInfo> items = Manager.elementContainer;
+        Manager.removedIndex.AddRange(new[] { items.IndexOf(placed[0]), items.IndexOf(placed[2]) });
+        Manager.RemoveUnusedItem();
+        Manager.RemoveUnusedItem();
+        Assert.Equal(new[] { placed[1], placed[3] }, items.FindAll(placed.Contains));
+    }
+
+    [Fact]
     public void J19_the_hud_shows_the_countdown_clock_ranks_and_alarms()
     {
         Play("startBtn");
@@ -355,7 +397,10 @@ public class LevelTests : GameTest
         UnityEngine.Object.DestroyImmediate(car.gameObject);
         level.shapes.AddCar = true;
         Run(0.5f);
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<MoveShape>());
+        car = UnityEngine.Object.FindObjectOfType<MoveShape>();
+        a = car.transform.position;
+        Run(1);
+        Assert.True(Vector3.Distance(a, car.transform.position) > 1.5f);
     }
 
     [Fact]
