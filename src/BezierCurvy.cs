@@ -34,10 +34,10 @@ public class BezierCurvy : MonoBehaviour
 
             //将中间的点计算出来
             Vector3 _FinalPoint = Bezier(
-                source.TransformVector(handleIn),
+                source.position + source.TransformVector(handleIn),
                 source.position,
                 target.position,
-                target.TransformVector(handleOut),
+                target.position + target.TransformVector(handleOut),
             t);
 
             Gizmos.DrawLine(StartPoint, _FinalPoint);

@@ -101,7 +101,7 @@ public class RoleController {
 
     public void AddNavAgent() {
         // An existing agent is reused, and the settings below are applied either way. The speed is
-        // copied once here, so later SetMoveSpeed calls do not change the agent's speed.
+        // copied here, and PathFinding sets it again from defaultMoveSpeed and its scale.
         _navAgent = _go.GetComponent<UnityEngine.AI.NavMeshAgent>();
         if (_navAgent == null) {
             _navAgent = _go.AddComponent<UnityEngine.AI.NavMeshAgent>();
@@ -123,6 +123,7 @@ public class RoleController {
     }
 
     public void Destroy() {
+        Singleton<GameManager>.GetInstance().RemoveUpdateDelegate(Update);
         // rendererList goes back to the pool here and must not be used afterwards.
         ListPool<Renderer>.Release(rendererList);
         GameObject.Destroy(_go);
@@ -370,6 +371,7 @@ public class RoleController {
                 return false;
             }
         }
+        _navAgent.speed = defaultMoveSpeed * speedScale;
         _navAgent.SetPath(_navPath);
         moveState = MoveState.PathFinding;
         // moveAmount takes the path's last corner, which UpdatePathFinding uses as the arrival

@@ -145,6 +145,18 @@ public class RenderController : MonoBehaviour
                             r.material.DisableKeyword("Transmit");
                         }
                     }
+
+                    if (IsEffectModify((byte)ShaderEffect.Spec))
+                    {
+                        if (HasShaderEffect((byte)ShaderEffect.Spec))
+                        {
+                            r.material.EnableKeyword("Spec");
+                        }
+                        else
+                        {
+                            r.material.DisableKeyword("Spec");
+                        }
+                    }
                 }
             }
         }
@@ -352,6 +364,11 @@ public class RenderController : MonoBehaviour
         //销毁残影
         DOVirtual.DelayedCall(1.5f - 0.2f, delegate ()
         {
+            foreach (var mf in ghost.GetComponentsInChildren<MeshFilter>())
+            {
+                GameObject.Destroy(mf.sharedMesh);
+                GameObject.Destroy(mf.GetComponent<MeshRenderer>().material);
+            }
             GameObject.Destroy(ghost);
         });
 

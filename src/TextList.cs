@@ -52,15 +52,15 @@ public class TextList : MonoBehaviour
             color.a = Mathf.Lerp(1, 0, Mathf.Clamp01((elem.time - holdTime) / fadeTime));
             elem.text.color = color;
         }
-        // Only the front is checked, and the front is the youngest message, so nothing is removed
-        // until the youngest has fully faded; then the loop clears every entry.
+        // Only the back is checked, and the back is the oldest message, so each message is removed
+        // once it has fully faded.
         while (textElems.Count > 0)
         {
-            TextElem elem = textElems.First.Value;
+            TextElem elem = textElems.Last.Value;
             if (elem != null && elem.time - holdTime > fadeTime)
             {
                 Destroy(elem.rect.gameObject);
-                textElems.RemoveFirst();
+                textElems.RemoveLast();
             }
             else
             {

@@ -51,6 +51,10 @@ public class WidgetTests : GameTest
         Frames(12);
         Near(new Vector3(3, 0, 4), t.position, 0.1f);
         Assert.True(role.IsStandIdle() && !role._navAgent.hasPath);
+        Assert.True(role.PathFinding(new Vector3(3, 0, 7), 0.5f));
+        Frames(9);
+        Near(new Vector3(3, 0, 5.5f), t.position, 0.15f);
+        Frames(12);
 
         role.LookAtDir(Vector3.forward, RoleController.RotationType.ImmediateFront);
         role.SmoothLookAt(Vector3.right);
@@ -60,6 +64,11 @@ public class WidgetTests : GameTest
         Near(Vector3.right, t.forward);
         role.LookAtDir(Vector3.right, RoleController.RotationType.ImmediateBack);
         Near(-Vector3.right, t.forward);
+
+        role.MoveBy(Vector3.forward);
+        role.Destroy();
+        Frames(10);
+        Assert.Equal(RoleController.MoveState.Direction, role.moveState);
     }
 
     [Fact]
@@ -130,9 +139,12 @@ public class WidgetTests : GameTest
         Run(0.1f);
         GameObject ghost = GameObject.Find("Ghost");
         Assert.Equal(go.transform.position, ghost.transform.position);
-        Assert.Equal("Role/GhostShadow", ghost.transform.Find("GhostPart0").GetComponent<MeshRenderer>().material.shader.name);
+        Transform part = ghost.transform.Find("GhostPart0");
+        Material material = part.GetComponent<MeshRenderer>().material;
+        Mesh mesh = part.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal("Role/GhostShadow", material.shader.name);
         Run(1.3f);
-        Assert.True(ghost == null);
+        Assert.True(ghost == null && mesh == null && material == null);
     }
 
     static GameObject Widgets()

@@ -75,6 +75,8 @@ namespace UnityEngine
         [SerializeField] Mesh m_SharedMesh;
         Mesh m_Own;
 
+        public Mesh sharedMesh { get { return m_SharedMesh; } }
+
         /// <summary>This filter's own copy of its mesh, made on the first read (a new empty mesh when none).</summary>
         public Mesh mesh
         {
