@@ -57,6 +57,10 @@ public class NotificationCenter : Singleton<NotificationCenter>
         if (notifications.ContainsKey(type))
         {
             notifications[type] -= listener;
+            if (notifications[type] == null)
+            {
+                notifications.Remove(type);
+            }
         }
         else
         {

@@ -19,6 +19,8 @@ public class CoreTests : GameTest
         center.RemoveListener(EventType.UPDATE_MONEY, first);
         center.Broadcast(EventType.UPDATE_MONEY, 7);
         center.Broadcast(EventType.LEVEL_UP);
+        center.RemoveListener(EventType.UPDATE_MONEY, second);
+        center.Broadcast(EventType.UPDATE_MONEY, 8);
         Assert.Equal(new[] { "first 1", "second 42", "second 7" }, heard);
     }
 
