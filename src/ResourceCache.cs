@@ -1,8 +1,9 @@
 /*
  * Reference-counts loaded AssetBundles by name. When a bundle's count reaches zero it is unloaded
  * together with its assets, and one reference is released on each of its dependencies. Global
- * cache groups pin bundles: a bundle named in a group gets an extra reference when it is first
- * cached, and removing the group releases that reference.
+ * cache groups pin bundles: a bundle named in a group gets one extra reference when it is cached
+ * or, if already cached, when it is first named, and removing the last group naming it releases
+ * that reference.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -71,7 +72,7 @@ public class ResourceCache {
             // 有globalCache缓存则开始引用计数增加
             if (globalCacheCounter.ContainsKey(assetBundle.name)) {
                 // Example: a bundle pinned by a group and loaded once starts at 2. Releasing the
-                // load leaves 1 and keeps it loaded until RemoveGlobalCache drops it to 0. The
+                // load leaves 1 and keeps it loaded until RemoveGlobalCache drops it to 0. Here the
                 // extra reference is added only when the entry is first created.
                 bundleCache.refCount++;
             }
@@ -170,6 +171,11 @@ public class ResourceCache {
             globalCacheCounter[bundleName]++;
         } else {
             globalCacheCounter.Add(bundleName, 1);
+            // 已加载的bundle在首次被缓存组引用时增加引用计数
+            BundleCache bundleCache = null;
+            if (bundleDict.TryGetValue(bundleName, out bundleCache)) {
+                bundleCache.refCount++;
+            }
         }
     }
 
@@ -177,10 +183,12 @@ public class ResourceCache {
         List<string> bundleList = null;
         if (globalCacheGroups.TryGetValue(groupName, out bundleList)) {
             for (int i = 0; i < bundleList.Count; i++) {
-                // One reference is released per list entry, and the counter key is removed
-                // outright whatever its count.
-                RemoveBundelRef(bundleList[i]);
-                globalCacheCounter.Remove(bundleList[i]);
+                // Each list entry lowers the counter once; the pin's one reference is released
+                // when no group names the bundle any more.
+                if (--globalCacheCounter[bundleList[i]] == 0) {
+                    globalCacheCounter.Remove(bundleList[i]);
+                    RemoveBundelRef(bundleList[i]);
+                }
             }
             globalCacheGroups.Remove(groupName);
         }
