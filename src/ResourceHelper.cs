@@ -48,11 +48,11 @@ public class ResourceHelper : Singleton<ResourceHelper>
 
         public void OnAssetLoaded(AssetBundle bundle)
         {
-            if (assetBundelName == bundle.name)
+            if (bundle != null && assetBundelName == bundle.name)
             {
                 mainBundle = bundle;
             }
-            else
+            else if (bundle != null)
             {
                 if (depenBundles == null)
                     depenBundles = new List<ResourceCache.BundleCache>();
@@ -64,8 +64,8 @@ public class ResourceHelper : Singleton<ResourceHelper>
             loadingDeepCount--;
             if (loadingDeepCount == 0)
             {
-                allAssetLoadedCall(mainBundle);
                 ResourceCache.AddBundelDepenRef(mainBundle, depenBundles);
+                allAssetLoadedCall(mainBundle);
                 ResourceHelper.resourceRequestList.Remove(this);
             }
         }

@@ -21,6 +21,12 @@ public class ResourceNode : MonoBehaviour
     public void AddAssetRef(string assetName)
     {
         assetName = assetName.ToLower();
+        // 节点已销毁(异步加载在OnDestroy之后完成), 直接释放引用
+        if (this == null)
+        {
+            ResourceCache.RemoveBundelRef(assetName);
+            return;
+        }
         string ss = refAssets.Find(s => s == assetName);
         if (ss == null)
         {
@@ -62,12 +68,12 @@ public class ResourceNode : MonoBehaviour
         ResourceHelper.GetInstance().LoadObjectAsync(resourcePath, (UnityEngine.Object obj, AssetBundle ab) =>
         {
             GameObject go = obj as GameObject;
+            if (ab != null)
+                this.AddAssetRef(ab.name);
             if (go == null)
                 return;
 
             UnityEngine.GameObject gameobject = GameObject.Instantiate(go) as GameObject;
-            if (ab != null)
-                this.AddAssetRef(ab.name);
             if (resourceLoadedCall != null)
                 resourceLoadedCall(gameobject);
         });
