@@ -140,7 +140,7 @@ public class AudioManager
             {
                 return;
             }
-            _audio2D.PlayOneShot(clip);
+            _audio2D.PlayOneShot(clip, volume);
         });
     }
 
@@ -161,7 +161,7 @@ public class AudioManager
             return;
         }
 
-        if (runningAudio.Count >= maxRunningAudio && logicGroup != 0 && groupRunningCount.ContainsKey(logicGroup))
+        if (runningAudio.Count >= maxRunningAudio && logicGroup != 0 && groupRunningCount.ContainsKey(logicGroup) && groupRunningCount[logicGroup] > 0)
         {
             return;
         }
@@ -218,10 +218,10 @@ public class AudioManager
 
         Singleton<ResourceHelper>.GetInstance().LoadAsync<AudioClip>(path, (clip, ab) =>
         {
-            _audioBGM.Stop();
-            ResourceCache.RemoveBundelRef(refMusicName);
             if (clip != null)
             {
+                _audioBGM.Stop();
+                ResourceCache.RemoveBundelRef(refMusicName);
                 refMusicName = path;
                 _audioBGM.clip = clip;
                 _audioBGM.loop = true;

@@ -54,6 +54,9 @@ namespace UnityEngine
             m_OneShotEnds.Add(Time.unscaledTime + clip.length);
         }
 
+        /// <summary>A one-shot at a share of the source's volume (nothing is heard, so it lasts as any one-shot).</summary>
+        public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
+
         /// <summary>Stops the clip and every one-shot.</summary>
         public void Stop()
         {
