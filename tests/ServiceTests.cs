@@ -94,6 +94,14 @@ public class ServiceTests : GameTest
         Object.Destroy(view);
         Frames(1);
         Assert.Equal(0, ResourceCache.GetCacheCount());
+
+        // A node destroyed before its load ends lets the bundle go when the load ends.
+        var node = new GameObject("node").AddComponent<ResourceNode>();
+        node.LoadSpriteAsync("Assets/Art/UI/Skin/hole1.png", s => sprite = s);
+        Object.DestroyImmediate(node.gameObject);
+        Frames(2);
+        Assert.Equal("hole1", sprite.name);
+        Assert.Equal(0, ResourceCache.GetCacheCount());
     }
 
     [Fact]
@@ -116,7 +124,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void At_most_six_bundles_load_at_once_and_the_rest_wait_their_turn()
+    public void At_most_six_bundles_load_at_once_the_rest_wait_their_turn_and_a_missing_one_ends_its_load()
     {
         // A project of eight one-asset bundles.
         string assets = Path.Combine(dataDir, "Assets"), streaming = Path.Combine(assets, "StreamingAssets");
@@ -129,6 +137,7 @@ public class ServiceTests : GameTest
             File.WriteAllText(Path.Combine(streaming, "b" + i), "Assets/a" + i + ".txt");
             map.Add("{\"resName\":\"a" + i + "\",\"resPath\":\"a" + i + "\",\"abName\":\"b" + i + "\"}");
         }
+        map.Add("{\"resName\":\"a8\",\"resPath\":\"a8\",\"abName\":\"b8\"}");
         File.WriteAllText(Path.Combine(assets, "Resources", "Data", "ResourceMap.json"), "{\"infoList\":[" + string.Join(",", map) + "]}");
         File.WriteAllText(Path.Combine(streaming, "Android"), "b0: b7\n");
         string before = Environment.GetEnvironmentVariable("UNITY_ASSETS");
@@ -148,24 +157,42 @@ public class ServiceTests : GameTest
             Frames(1);
             Assert.Equal(8, loaded.Count);
             Assert.Contains("RefCount:2|| b7", Counts);
+
+            // b8 is not in the folder: its load ends with a warning and the frames go on.
+            res.LoadAsync<TextAsset>("a8", (text, ab) => loaded.Add(text.text));
+            Frames(2);
+            Assert.Contains("Warning: Can not found assetbundle by name:<b8>", logs);
+            Assert.Equal(8, loaded.Count);
         }
         finally { Environment.SetEnvironmentVariable("UNITY_ASSETS", before); }
     }
 
     [Fact]
-    public void A_cache_group_pins_its_bundles_until_the_group_is_removed()
+    public void A_cache_group_pins_its_bundles_until_the_last_group_naming_them_is_removed()
     {
+        const string Hole2 = "Assets/Art/UI/Skin/hole2.png";
         ResourceHelper res = ResourceHelper.GetInstance();
         res.Init();
-        ResourceCache.AddGlobalCache("skins", "Assets/Art/UI/Skin/hole2.png");
+        ResourceCache.AddGlobalCache("skins", Hole2);
         ResourceCache.AddGlobalCache("skins", "Assets/Art/nothing.png");
+        ResourceCache.AddGlobalCache("shop", Hole2);
+        ResourceCache.RemoveGlobalCache("shop");
         var node = new GameObject("node").AddComponent<ResourceNode>();
-        node.LoadSprite("Assets/Art/UI/Skin/hole2.png");
+        node.LoadSprite(Hole2);
         Assert.Contains("RefCount:2|| ui/skin", Counts);
         Object.DestroyImmediate(node.gameObject);
         Assert.Contains("RefCount:1|| ui/skin", Counts);
         ResourceCache.RemoveGlobalCache("skins");
         Assert.Equal(0, ResourceCache.GetCacheCount());
+
+        // Pinning a bundle already loaded, twice, holds it once; removing the group leaves the load's reference.
+        node = new GameObject("node").AddComponent<ResourceNode>();
+        node.LoadSprite(Hole2);
+        ResourceCache.AddGlobalCache("shop", Hole2);
+        ResourceCache.AddGlobalCache("shop", Hole2);
+        Assert.Contains("RefCount:2|| ui/skin", Counts);
+        ResourceCache.RemoveGlobalCache("shop");
+        Assert.Contains("RefCount:1|| ui/skin", Counts);
     }
 
     [Fact]
