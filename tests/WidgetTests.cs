@@ -181,6 +181,43 @@ public class WidgetTests : GameTest
         Assert.Equal("row 24", Label(table.CellAtIndex(24)));
         Assert.Equal(-24 * 45, table.CellAtIndex(24)._rectTransform.anchoredPosition.y);
         Assert.Equal(49 * 45, table.content.rect.height);
+        // Rows removed one after another: every live cell keeps showing its own row, and a row left bare is filled.
+        var rows = new List<string>();
+        for (int i = 0; i < 50; i++) rows.Add("row " + i);
+        rows.RemoveAt(21);
+        table.cellCreateCall = (view, cell) => cell.GetComponentInChildren<Text>().text = rows[cell.GetIndex()];
+        table.ReloadAllCell();
+        foreach (int row in new[] { 23, 10 })
+        {
+            rows.RemoveAt(row);
+            table.RemoveCell(row);
+        }
+        Engine.Step(Host.FrameTime);
+        for (int i = 20; i <= 24; i++) Assert.Equal(rows[i], Label(table.CellAtIndex(i)));
+        Assert.Equal(6, table.content.childCount);
+    }
+
+    [Fact]
+    public void J31_a_horizontal_table_of_several_rows_scrolls_to_a_share_of_its_length_and_past_its_end()
+    {
+        var table = Part<TableView>("table");
+        table.horizontal = true;
+        table.vertical = false;
+        table.numOfCell = 50;
+        table.ReloadData();
+        // Four 45 px rows fill the 200 px view; columns are 305 px wide, so the middle one holds items 24-27.
+        table.SetOffsetPercent(0.5f);
+        Engine.Step(Host.FrameTime);
+        Assert.Null(table.CellAtIndex(0));
+        Rect view = ((RectTransform)table.transform).rect;
+        for (int i = 24; i < 28; i++)
+        {
+            RectTransform cell = table.CellAtIndex(i)._rectTransform;
+            Assert.True(view.Contains(table.transform.InverseTransformPoint(cell.TransformPoint(cell.rect.center))));
+        }
+        table.content.anchoredPosition = new Vector2(-4000, 0);
+        Engine.Step(Host.FrameTime);
+        Assert.Equal(4, table.content.childCount);
     }
 
     [Fact]

@@ -97,7 +97,8 @@ namespace UIExpand
 
                     cellSize = cellTemp.GetCellSize();
                 }
-                content.pivot = new Vector2(0, 1);
+                // Horizontal positions are stored up from the bottom, vertical ones down from the top.
+                content.pivot = horizontal ? Vector2.zero : new Vector2(0, 1);
                 _updateCellPositions();
                 _updateContentSize();
                 // The view always jumps back to the start after a reload.
@@ -172,6 +173,9 @@ namespace UIExpand
                     _moveCellOutOfSight(changed);
                 }
             }
+            // Indices changed above, so the live list is resorted and mIndices rebuilt from it.
+            mCellsUsed.Sort((TableViewCell cell1, TableViewCell cell2) => cell1.GetIndex().CompareTo(cell2.GetIndex()));
+            mIndices = mCellsUsed.ConvertAll(cell => cell.GetIndex());
             _updateContentSize();
         }
 
@@ -340,7 +344,7 @@ namespace UIExpand
             }
             if (horizontal)
             {
-                content.anchoredPosition = new Vector2(content.sizeDelta.x * i, content.anchoredPosition.y);
+                content.anchoredPosition = new Vector2(-content.sizeDelta.x * i, content.anchoredPosition.y);
             }
             else
             {
@@ -365,7 +369,7 @@ namespace UIExpand
             minIndex = IndexFromOffset(start);
             // Rounds down to the start of a row. For example, with 3 per row an index of 7 becomes
             // 6, so partly visible rows are filled from their first item.
-            if (minIndex % numCellsPerRow != 0)
+            if (minIndex != -1 && minIndex % numCellsPerRow != 0)
                 minIndex = minIndex - minIndex % numCellsPerRow;
             // An offset past the end makes the first index the last item.
             if (minIndex == -1)
