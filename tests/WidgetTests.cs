@@ -239,6 +239,47 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
+    public void J31_a_top_down_list_scrolls_past_its_first_screen_and_back_and_forth_with_each_row_shown_once()
+    {
+        var list = Part<UnfixedTableView>("chat");
+        list.createSequence = UnfixedTableView.CreateSequence.TopToBottom;
+        list.numOfCell = 20;
+        list.ReloadData();
+        foreach (float y in new float[] { 60, 100, 20, 90 })
+        {
+            list.content.anchoredPosition = new Vector2(0, y);
+            Engine.Step(Host.FrameTime);
+        }
+        // Rows are 40 px with 5 px between, so the view from 90 to 290 shows rows 2-6.
+        for (int i = 2; i <= 6; i++) Assert.Equal(-45 * i, list.CellAtIndex(i)._rectTransform.anchoredPosition.y);
+        int shown = 0;
+        foreach (Transform cell in list.content) if (((RectTransform)cell).anchoredPosition.x > -1000) shown++;
+        Assert.Equal(5, shown);
+    }
+
+    [Fact]
+    public void J31_a_chat_list_that_saves_row_heights_reloads_with_other_rows_and_adds_at_the_bottom()
+    {
+        var chat = Part<UnfixedTableView>("chat");
+        chat.saveHeight = true;
+        float height = 60;
+        chat.cellCreateCall = (view, cell) => cell.SetHeight(height);
+        chat.numOfCell = 6;
+        chat.ReloadData();
+        height = 40;
+        chat.numOfCell = 3;
+        chat.ReloadData();
+        for (int i = 0; i < 3; i++)
+        {
+            chat.AddCellToEnd();
+            Engine.Step(Host.FrameTime);
+        }
+        // Rows 1-5 of 40 px and their 5 px gaps.
+        Assert.Equal(180, chat.CellAtIndex(1)._rectTransform.anchoredPosition.y);
+        Assert.Equal(225, chat.content.rect.height);
+    }
+
+    [Fact]
     public void A_drop_down_menu_opens_a_title_over_frames_pushing_the_next_title_down_and_closes_it()
     {
         var menu = Part<SortDropDownMenu>("menu");

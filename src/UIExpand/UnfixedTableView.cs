@@ -150,6 +150,7 @@ namespace UIExpand {
             // 安装数量创建足够的位置保存cell height
             if (saveHeight)
             {
+                savedHeight.Clear();
                 for(int i = 0; i < this.numOfCell; i++)
                 {
                     savedHeight.Add(0);
@@ -186,9 +187,9 @@ namespace UIExpand {
             }
 
             // 若cell填不满所有viewport，则修改ScrollRect长度。设置matchCellsSize=true
-            if (height > contentHeight)
+            if (height + padding > contentHeight)
             {
-                _updateContentSize(height);
+                _updateContentSize(height + padding); //保证最底部padding一致
             }
             else if (matchCellsSize)
             {
@@ -301,6 +302,10 @@ namespace UIExpand {
         //可用于向下下拉刷新加载更多。siblingIndex 大于cell数量时自动加入list末尾
         public bool AddCellToEnd()
         {
+            if (saveHeight)
+            {
+                savedHeight.Add(0);
+            }
             if (this.createSequence == CreateSequence.TopToBottom)
             {
                 numOfCell += 1;
@@ -467,7 +472,7 @@ namespace UIExpand {
 
             if (maxIndex >= minIndex) //删除区域间距
             {
-                mCellsUsed.RemoveRange(minIndex, maxIndex - minIndex + 1);
+                mCellsUsed.RemoveAll(a => mCellsFreed.Contains(a));
             }
 
         }
@@ -707,7 +712,7 @@ namespace UIExpand {
                 {
                     savedHeight[idx] = cell.GetHeight();
                 }
-                else if (savedHeight[idx] - cell.GetHeight() > 0.1)
+                else if (Mathf.Abs(savedHeight[idx] - cell.GetHeight()) > 0.1)
                 {
                     this._updateContentSize(this.content.rect.height + cell.GetHeight() - savedHeight[idx]);
                     savedHeight[idx] = cell.GetHeight();
