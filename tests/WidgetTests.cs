@@ -308,6 +308,32 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
+    public void J31_a_drop_down_menu_keeps_an_added_item_under_its_title_and_its_height_as_titles_come_and_go()
+    {
+        var menu = Part<SortDropDownMenu>("menu");
+        menu.TitleCell = Resources.Load<GameObject>("Example/Title");
+        menu.ContentCell = Resources.Load<GameObject>("Example/Item");
+        var clicks = new List<string>();
+        SortDropDownMenu.CreatObj call = (go, title, item, clicked) => { if (clicked) clicks.Add(title + "/" + item); };
+        menu.Register(2, new[] { 3, 2 }, call);
+        void Toggle(int title)
+        {
+            Click(menu.GetTitle(title));
+            for (int i = 0; i < 9; i++) Engine.Step(Host.FrameTime);
+        }
+        Toggle(0);
+        menu.RegisterContentByOrder(0, 3, call);
+        menu.RegisterTitleByOrder(0, 1, call);
+        Click(menu.GetContent(1, 3));
+        Assert.Equal("1/3", clicks[clicks.Count - 1]);
+
+        // The opened title is closed again and then removed: two closed titles of 40 px, 4 px apart, are left.
+        Toggle(1);
+        menu.CancelTitleByOrder(1);
+        Assert.Equal(84, ((RectTransform)menu.transform).sizeDelta.y);
+    }
+
+    [Fact]
     public void A_mixed_text_reports_a_click_on_its_link_and_ignores_one_beside_it()
     {
         var mix = Part<MixText>("mix");

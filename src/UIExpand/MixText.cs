@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using System.Text;
+using System.Globalization;
 
 namespace UIExpand
 {
@@ -86,7 +87,7 @@ namespace UIExpand
                 _tInfo.type = match.Groups[3].Value;
                 _tInfo.spIndex = int.Parse(match.Groups[4].Value);
                 _tInfo.strIndex = match.Index;
-                _tInfo.size = new Vector2(float.Parse(match.Groups[1].Value) * float.Parse(match.Groups[2].Value), float.Parse(match.Groups[1].Value));
+                _tInfo.size = new Vector2(float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) * float.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture), float.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture));
                 _tInfo.len = int.Parse(match.Groups[5].Value);
                 _tInfo.Length = match.Length;
                 listTagInfor.Add(_tInfo);

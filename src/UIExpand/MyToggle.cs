@@ -20,7 +20,8 @@ namespace UIExpand
         }
         void OnMyToggleValueChanged(bool _isOn)
         {
-            graphic.gameObject.SetActive(_isOn);
+            if (graphic != null)
+                graphic.gameObject.SetActive(_isOn);
         }
     }
 }

@@ -204,7 +204,7 @@ namespace UIExpand
             }
 
             rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x,
-                     rectTransform.sizeDelta.y - (TitleCellSize.y + spacing + (ContentCellSize.y + spacing) * ContentList[i].content.Count));
+                     rectTransform.sizeDelta.y - (TitleCellSize.y + spacing + (IsShow ? (ContentCellSize.y + spacing) * ContentList[i].content.Count : 0)));
             if (NowSelectTitle == TitleList[i].gameObject)
             {
                 NowSelectTitle = null;
@@ -273,7 +273,8 @@ namespace UIExpand
             ContentList[i].callback(obj, i, order);
             ContentList[i].Num++;
 
-            obj.GetComponent<Button>().onClick.AddListener(() => ContentSelect(TitleList[i], obj));
+            var Trect = TitleList[i];
+            obj.GetComponent<Button>().onClick.AddListener(() => ContentSelect(Trect, obj));
 
             if (IsShow)
             {
@@ -404,6 +405,7 @@ namespace UIExpand
             ContentList.Clear();
 
             IsRegist = false;
+            StopAllCoroutines();
             isCoroutine = false;
             NowSelectContent = null;
             NowSelectTitle = null;
@@ -596,6 +598,7 @@ namespace UIExpand
         {
             if (isCoroutine)
             {
+                Trect.GetComponentInChildren<Toggle>().SetIsOnWithoutNotify(!ison);
                 return;
             }
 

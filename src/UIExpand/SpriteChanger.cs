@@ -23,9 +23,9 @@ namespace UIExpand
         }
         public void ChangeToIndex(int idx)
         {
-            // An index past the end is ignored, and a null entry leaves the current sprite in
+            // An index outside the array is ignored, and a null entry leaves the current sprite in
             // place.
-            if (idx >= sprites.Length)
+            if (idx < 0 || idx >= sprites.Length)
                 return;
             if (_image != null && sprites[idx] != null)
             {
@@ -42,7 +42,7 @@ namespace UIExpand
         }
         public void ExchangeSprite(int Fdx, int Tdx)
         {
-            if (Fdx >= sprites.Length || Tdx >= sprites.Length)
+            if (Fdx < 0 || Tdx < 0 || Fdx >= sprites.Length || Tdx >= sprites.Length)
                 return;
             // The two entries are swapped only when an Image exists and both entries are non-null.
             if (_image != null && sprites[Fdx] != null && sprites[Tdx] != null)

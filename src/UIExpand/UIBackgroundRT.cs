@@ -49,6 +49,10 @@ namespace UIExpand
             cam.Render();
 
             Rect rect = new Rect(0, 0, width, height);
+            if (screenShot != null)
+            {
+                Destroy(screenShot);
+            }
             screenShot = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, false);
             RenderTexture.active = rtt;
             screenShot.ReadPixels(rect, 0, 0);
@@ -162,6 +166,10 @@ namespace UIExpand
         IEnumerator CutImage()
         {
             Rect rect = new Rect(0, 0, 1280, 720);
+            if (screenShot != null)
+            {
+                Destroy(screenShot);
+            }
             screenShot = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGB24, false);
             yield return new WaitForEndOfFrame();
             screenShot.ReadPixels(rect, 0, 0);
@@ -201,6 +209,10 @@ namespace UIExpand
                 cam.targetTexture = null;
                 rtt.Release();
                 rtt = null;
+            }
+            if (screenShot != null)
+            {
+                Destroy(screenShot);
             }
         }
     }

@@ -43,7 +43,7 @@ namespace UIExpand
 				Color32 vertexColor = Color32.Lerp(
 					bottomColor,
 					topColor,
-					(uiVertex.position.y - bottomY)/uiElementHeight
+					uiElementHeight > 0 ? (uiVertex.position.y - bottomY)/uiElementHeight : 0
 					);
 
 				uiVertex.color = vertexColor;

@@ -64,6 +64,13 @@ namespace UnityEngine.UI
             }
         }
 
+        /// <summary>Sets the value and its graphic without firing onValueChanged.</summary>
+        public void SetIsOnWithoutNotify(bool value)
+        {
+            m_IsOn = value;
+            ShowGraphic();
+        }
+
         protected override void OnEnable()
         {
             base.OnEnable();
