@@ -193,6 +193,43 @@ public class WidgetTests : GameTest
         Assert.Equal("row 24", Label(table.CellAtIndex(24)));
         Assert.Equal(-24 * 45, table.CellAtIndex(24)._rectTransform.anchoredPosition.y);
         Assert.Equal(49 * 45, table.content.rect.height);
+        // Rows removed one after another: every live cell keeps showing its own row, and a row left bare is filled.
+        var rows = new List<string>();
+        for (int i = 0; i < 50; i++) rows.Add("row " + i);
+        rows.RemoveAt(21);
+        table.cellCreateCall = (view, cell) => cell.GetComponentInChildren<Text>().text = rows[cell.GetIndex()];
+        table.ReloadAllCell();
+        foreach (int row in new[] { 23, 10 })
+        {
+            rows.RemoveAt(row);
+            table.RemoveCell(row);
+        }
+        Engine.Step(Host.FrameTime);
+        for (int i = 20; i <= 24; i++) Assert.Equal(rows[i], Label(table.CellAtIndex(i)));
+        Assert.Equal(6, table.content.childCount);
+    }
+
+    [Fact]
+    public void J31_a_horizontal_table_of_several_rows_scrolls_to_a_share_of_its_length_and_past_its_end()
+    {
+        var table = Part<TableView>("table");
+        table.horizontal = true;
+        table.vertical = false;
+        table.numOfCell = 50;
+        table.ReloadData();
+        // Four 45 px rows fill the 200 px view; columns are 305 px wide, so the middle one holds items 24-27.
+        table.SetOffsetPercent(0.5f);
+        Engine.Step(Host.FrameTime);
+        Assert.Null(table.CellAtIndex(0));
+        Rect view = ((RectTransform)table.transform).rect;
+        for (int i = 24; i < 28; i++)
+        {
+            RectTransform cell = table.CellAtIndex(i)._rectTransform;
+            Assert.True(view.Contains(table.transform.InverseTransformPoint(cell.TransformPoint(cell.rect.center))));
+        }
+        table.content.anchoredPosition = new Vector2(-4000, 0);
+        Engine.Step(Host.FrameTime);
+        Assert.Equal(4, table.content.childCount);
     }
 
     [Fact]
@@ -211,6 +248,47 @@ public class WidgetTests : GameTest
         Assert.Equal(180, chat.CellAtIndex(3)._rectTransform.anchoredPosition.y);
         Assert.Null(chat.CellAtIndex(2));
         Assert.Equal(6, chat.content.childCount);
+    }
+
+    [Fact]
+    public void J31_a_top_down_list_scrolls_past_its_first_screen_and_back_and_forth_with_each_row_shown_once()
+    {
+        var list = Part<UnfixedTableView>("chat");
+        list.createSequence = UnfixedTableView.CreateSequence.TopToBottom;
+        list.numOfCell = 20;
+        list.ReloadData();
+        foreach (float y in new float[] { 60, 100, 20, 90 })
+        {
+            list.content.anchoredPosition = new Vector2(0, y);
+            Engine.Step(Host.FrameTime);
+        }
+        // Rows are 40 px with 5 px between, so the view from 90 to 290 shows rows 2-6.
+        for (int i = 2; i <= 6; i++) Assert.Equal(-45 * i, list.CellAtIndex(i)._rectTransform.anchoredPosition.y);
+        int shown = 0;
+        foreach (Transform cell in list.content) if (((RectTransform)cell).anchoredPosition.x > -1000) shown++;
+        Assert.Equal(5, shown);
+    }
+
+    [Fact]
+    public void J31_a_chat_list_that_saves_row_heights_reloads_with_other_rows_and_adds_at_the_bottom()
+    {
+        var chat = Part<UnfixedTableView>("chat");
+        chat.saveHeight = true;
+        float height = 60;
+        chat.cellCreateCall = (view, cell) => cell.SetHeight(height);
+        chat.numOfCell = 6;
+        chat.ReloadData();
+        height = 40;
+        chat.numOfCell = 3;
+        chat.ReloadData();
+        for (int i = 0; i < 3; i++)
+        {
+            chat.AddCellToEnd();
+            Engine.Step(Host.FrameTime);
+        }
+        // Rows 1-5 of 40 px and their 5 px gaps.
+        Assert.Equal(180, chat.CellAtIndex(1)._rectTransform.anchoredPosition.y);
+        Assert.Equal(225, chat.content.rect.height);
     }
 
     [Fact]
@@ -239,6 +317,32 @@ public class WidgetTests : GameTest
         for (int i = 0; i < 9; i++) Engine.Step(Host.FrameTime);
         Assert.Equal(84, rect.sizeDelta.y);
         Assert.Equal(-64, next(), 1);
+    }
+
+    [Fact]
+    public void J31_a_drop_down_menu_keeps_an_added_item_under_its_title_and_its_height_as_titles_come_and_go()
+    {
+        var menu = Part<SortDropDownMenu>("menu");
+        menu.TitleCell = Resources.Load<GameObject>("Example/Title");
+        menu.ContentCell = Resources.Load<GameObject>("Example/Item");
+        var clicks = new List<string>();
+        SortDropDownMenu.CreatObj call = (go, title, item, clicked) => { if (clicked) clicks.Add(title + "/" + item); };
+        menu.Register(2, new[] { 3, 2 }, call);
+        void Toggle(int title)
+        {
+            Click(menu.GetTitle(title));
+            for (int i = 0; i < 9; i++) Engine.Step(Host.FrameTime);
+        }
+        Toggle(0);
+        menu.RegisterContentByOrder(0, 3, call);
+        menu.RegisterTitleByOrder(0, 1, call);
+        Click(menu.GetContent(1, 3));
+        Assert.Equal("1/3", clicks[clicks.Count - 1]);
+
+        // The opened title is closed again and then removed: two closed titles of 40 px, 4 px apart, are left.
+        Toggle(1);
+        menu.CancelTitleByOrder(1);
+        Assert.Equal(84, ((RectTransform)menu.transform).sizeDelta.y);
     }
 
     [Fact]
