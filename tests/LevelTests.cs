@@ -1,4 +1,4 @@
-// The level jobs (J14-J23): rounds started from the menu over the scene's objects, which the host
+// The level: rounds started from the menu over the scene's objects, which the host
 // builds (LevelScene).
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ public class LevelTests : GameTest
     static void Place(Component c, float x, float z) => c.transform.position = new Vector3(x, 0.01f, z);
 
     [Fact]
-    public void J14_a_free_for_all_round_runs_its_clock_and_ends_in_the_ranking_with_rewards()
+    public void A_free_for_all_round_runs_its_clock_and_ends_in_the_ranking_with_rewards()
     {
         Play("startBtn");
         Assert.Equal(150, Manager.oneRoundTime);
@@ -73,7 +73,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J14_a_solo_round_pays_30_for_a_new_record_and_10_otherwise()
+    public void A_solo_round_pays_30_for_a_new_record_and_10_otherwise()
     {
         PlayerPrefs.SetInt("RecordScore", 5);
         Play("startBtn2");
@@ -99,7 +99,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J14_last_one_standing_is_won_when_every_robot_is_gone()
+    public void Last_one_standing_is_won_when_every_robot_is_gone()
     {
         Play("startBtn1");
         Go();
@@ -117,7 +117,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J14_last_one_standing_is_lost_when_the_player_dies()
+    public void Last_one_standing_is_lost_when_the_player_dies()
     {
         Play("startBtn1");
         Go();
@@ -133,7 +133,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J15_axes_and_joystick_move_the_player_relative_to_the_camera()
+    public void Axes_and_joystick_move_the_player_relative_to_the_camera()
     {
         Play("startBtn");
         Go();
@@ -165,7 +165,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J16_an_item_over_the_hole_falls_is_eaten_and_levels_the_hole_up()
+    public void An_item_over_the_hole_falls_is_eaten_and_levels_the_hole_up()
     {
         Play("startBtn2");
         Go();
@@ -191,7 +191,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J16_the_second_boost_adds_half_the_experience_and_a_bigger_item_stays_put()
+    public void The_second_boost_adds_half_the_experience_and_a_bigger_item_stays_put()
     {
         PlayerPrefs.SetInt("Gold", 50);
         Play("startBtn2", boost: "Toggle2");
@@ -206,7 +206,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J17_a_bigger_hole_eats_a_smaller_one_near_it_and_the_player_revives()
+    public void A_bigger_hole_eats_a_smaller_one_near_it_and_the_player_revives()
     {
         Play("startBtn", 1);
         Go();
@@ -237,7 +237,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J18_a_normal_robot_chases_the_closest_item_and_flees_a_bigger_hole()
+    public void A_normal_robot_chases_the_closest_item_and_flees_a_bigger_hole()
     {
         Play("startBtn", 1, l =>
         {
@@ -262,7 +262,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J18_a_hard_robot_hunts_a_smaller_hole_nearby()
+    public void A_hard_robot_hunts_a_smaller_hole_nearby()
     {
         Play("startBtn", 1, l =>
             l.manager.enemySpawnConfig[0].enemyConfig = new[] { new LevelManager.EnemyConfig { prefab = l.hardRobot, weight = 1 } });
@@ -277,7 +277,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J18_a_hard_robot_that_does_not_attack_chases_the_closest_item()
+    public void A_hard_robot_that_does_not_attack_chases_the_closest_item()
     {
         Play("startBtn", 1, l =>
         {
@@ -293,7 +293,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J18_items_recorded_out_of_reach_are_dropped_from_the_list_once()
+    public void Items_recorded_out_of_reach_are_dropped_from_the_list_once()
     {
         Play("startBtn2");
         var placed = new List<ItemInfo>();
@@ -307,7 +307,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J19_the_hud_shows_the_countdown_clock_ranks_and_alarms()
+    public void The_hud_shows_the_countdown_clock_ranks_and_alarms()
     {
         Play("startBtn");
         Assert.True(Shown(Hud + "ReadyAlert"));
@@ -338,7 +338,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J20_head_info_follows_its_hole_on_screen()
+    public void Head_info_follows_its_hole_on_screen()
     {
         Play("startBtn");
         Go();
@@ -353,7 +353,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J21_an_enemy_off_screen_gets_an_arrow_pointing_its_way()
+    public void An_enemy_off_screen_gets_an_arrow_pointing_its_way()
     {
         Play("startBtn", 1);
         PlayerController robot = robots[0];
@@ -371,7 +371,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J22_moving_shapes_walk_their_path_stop_while_falling_and_come_back_after_being_eaten()
+    public void Moving_shapes_walk_their_path_stop_while_falling_and_come_back_after_being_eaten()
     {
         Play("startBtn");
         MoveShape car = UnityEngine.Object.FindObjectOfType<MoveShape>();
@@ -404,7 +404,7 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void J23_a_big_item_between_camera_and_player_is_ghosted_then_restored()
+    public void A_big_item_between_camera_and_player_is_ghosted_then_restored()
     {
         Play("startBtn");
         Go();

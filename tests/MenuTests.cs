@@ -1,4 +1,4 @@
-// The menu jobs (J1-J13), each through the screens as the game opens them, driven by the host's
+// The menus, each through the screens as the game opens them, driven by the host's
 // finger and clock.
 using System;
 using System.Collections.Generic;
@@ -24,7 +24,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J1_boot_loads_the_tables_and_the_saved_data_then_opens_the_login_screen()
+    public void Boot_loads_the_tables_and_the_saved_data_then_opens_the_login_screen()
     {
         PlayerPrefs.SetInt("Gold", 77);
         Boot();
@@ -38,7 +38,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J1_test_mode_opens_the_touch_controls_and_the_game_hud()
+    public void Test_mode_opens_the_touch_controls_and_the_game_hud()
     {
         var first = new GameObject("GameMain").AddComponent<GameMain>();
         first.isTest = true;
@@ -50,7 +50,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J2_login_shows_the_logo_then_name_gold_and_skin_and_counts_the_day()
+    public void Login_shows_the_logo_then_name_gold_and_skin_and_counts_the_day()
     {
         host = new Host(System.IO.TextWriter.Null);
         host.Boot();
@@ -69,7 +69,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J3_rename_picks_a_name_from_the_table_and_saves_it()
+    public void Rename_picks_a_name_from_the_table_and_saves_it()
     {
         Boot();
         List<string> names = DataManager.GetInstance().nameData.config_name;
@@ -87,7 +87,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J4_browsing_walks_the_owned_skins_only_and_saves_the_choice()
+    public void Browsing_walks_the_owned_skins_only_and_saves_the_choice()
     {
         PlayerPrefs.SetInt("SkinLocked1", 1);
         PlayerPrefs.SetInt("SkinLocked3", 1);
@@ -106,7 +106,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J5_options_switch_music_and_sound_and_apply_them_to_the_volumes()
+    public void Options_switch_music_and_sound_and_apply_them_to_the_volumes()
     {
         Boot();
         Click(Login + "optionBtn");
@@ -123,7 +123,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J6_a_gold_skin_is_bought_and_used_and_the_login_screen_shows_it()
+    public void A_gold_skin_is_bought_and_used_and_the_login_screen_shows_it()
     {
         PlayerPrefs.SetInt("Gold", 500);
         Boot();
@@ -146,7 +146,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J6_locked_skins_keep_to_their_unlock_rules()
+    public void Locked_skins_keep_to_their_unlock_rules()
     {
         PlayerPrefs.SetInt("SingleModeNum", 10);
         PlayerPrefs.SetInt("LiveModeNum", 3);
@@ -182,7 +182,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_sign_in_pays_once_a_day_and_marks_the_day()
+    public void Sign_in_pays_once_a_day_and_marks_the_day()
     {
         Boot();
         Click(Login + "signBtn");
@@ -200,7 +200,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_a_finished_week_starts_again_the_next_day()
+    public void A_finished_week_starts_again_the_next_day()
     {
         PlayerPrefs.SetInt("CurGetSignDay", 7);
         PlayerPrefs.SetInt("GetSignTime", Today - 1);
@@ -214,7 +214,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J7_the_double_offer_pays_twice_the_day_once_after_its_ad()
+    public void The_double_offer_pays_twice_the_day_once_after_its_ad()
     {
         PlayerPrefs.SetInt("CurGetSignDay", 2);
         PlayerPrefs.SetInt("GetSignTime", Today - 1);
@@ -236,7 +236,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J8_the_login_ad_offer_pays_20_gold_five_seconds_after_its_ad()
+    public void The_login_ad_offer_pays_20_gold_five_seconds_after_its_ad()
     {
         Boot();
         Click(Login + "adBtn");
@@ -254,7 +254,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J9_setup_prices_the_choices_rolls_back_what_gold_cannot_pay_and_starts()
+    public void Setup_prices_the_choices_rolls_back_what_gold_cannot_pay_and_starts()
     {
         PlayerPrefs.SetInt("Gold", 100);
         Boot();
@@ -277,7 +277,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J9_perfect_needs_30_gold_and_dream_comes_with_an_ad()
+    public void Perfect_needs_30_gold_and_dream_comes_with_an_ad()
     {
         PlayerPrefs.SetInt("Gold", 20);
         Boot();
@@ -296,7 +296,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J10_loading_shows_the_mode_and_progress_then_the_game_hud_an_ad_and_the_music()
+    public void Loading_shows_the_mode_and_progress_then_the_game_hud_an_ad_and_the_music()
     {
         Boot();
         StartGame("startBtn1");
@@ -316,7 +316,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J11_pause_resumes_or_goes_back_to_the_menu_and_a_second_round_plays_like_the_first()
+    public void Pause_resumes_or_goes_back_to_the_menu_and_a_second_round_plays_like_the_first()
     {
         Boot();
         StartGame("startBtn");
@@ -361,7 +361,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J12_game_over_ranks_the_holes_marks_the_player_and_pays_its_reward()
+    public void Game_over_ranks_the_holes_marks_the_player_and_pays_its_reward()
     {
         Boot();
         PlayLevel(("Bob", 30, false), ("Me", 50, true), ("Ann", 10, false)).GameOver();
@@ -379,7 +379,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J12_the_double_offer_credits_its_amount_after_the_ad_and_returns_to_the_menu()
+    public void The_double_offer_credits_its_amount_after_the_ad_and_returns_to_the_menu()
     {
         Boot();
         PlayLevel(("Bob", 30, false), ("Me", 20, true)).GameOver();
@@ -395,7 +395,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void J13_a_tip_rises_and_vanishes_and_a_message_box_answers_ok_or_close()
+    public void A_tip_rises_and_vanishes_and_a_message_box_answers_ok_or_close()
     {
         Boot();
         TipsManager.GetInstance().ShowTips("hello", 200, 3);

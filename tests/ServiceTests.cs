@@ -1,4 +1,4 @@
-// The services the screens and the level call (J24-J28): audio, resource loading and its bundle
+// The services the screens and the level call: audio, resource loading and its bundle
 // counts, scene loading, the UI framework and GameManager's frame delegates.
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J24_music_loads_once_per_path_and_the_volumes_reach_the_sources()
+    public void Music_loads_once_per_path_and_the_volumes_reach_the_sources()
     {
         Boot();
         AudioManager audio = AudioManager.GetInstance();
@@ -76,7 +76,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J25_an_async_load_opens_the_bundle_with_its_dependencies_and_its_node_releases_them()
+    public void An_async_load_opens_the_bundle_with_its_dependencies_and_its_node_releases_them()
     {
         ResourceHelper res = ResourceHelper.GetInstance();
         res.Init();
@@ -196,7 +196,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J26_an_async_scene_load_reports_progress_finishes_once_and_refuses_a_second_load()
+    public void An_async_scene_load_reports_progress_finishes_once_and_refuses_a_second_load()
     {
         var old = new GameObject("old");
         var progress = new List<float>();
@@ -236,7 +236,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J27_a_view_opens_once_closes_after_its_animation_and_clear_closes_every_view()
+    public void A_view_opens_once_closes_after_its_animation_and_clear_closes_every_view()
     {
         Boot();
         var canvas = GameObject.Find("UI/Canvas").transform;
@@ -266,7 +266,7 @@ public class ServiceTests : GameTest
     }
 
     [Fact]
-    public void J28_game_manager_runs_each_added_late_and_fixed_delegate_from_the_frame()
+    public void Game_manager_runs_each_added_late_and_fixed_delegate_from_the_frame()
     {
         new GameObject("GameMain").AddComponent<GameMain>();
         Engine.Step(0.02f);

@@ -1,4 +1,4 @@
-// The parts offered to views and the level (J29-J31): RoleController and its actions,
+// The parts offered to views and the level: RoleController and its actions,
 // RenderController's effects, and the UI widgets, built from Assets/Resources/Example.
 using System;
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ public class WidgetTests : GameTest
         Assert.True(Vector3.Distance(expected, actual) < within, "expected " + expected + ", was " + actual);
 
     [Fact]
-    public void J29_a_role_moves_by_an_offset_to_a_point_and_along_a_path_and_turns_smoothly()
+    public void A_role_moves_by_an_offset_to_a_point_and_along_a_path_and_turns_smoothly()
     {
         RoleController role = NewRole(out GameObject go);
         Transform t = go.transform;
@@ -108,7 +108,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J30_render_effects_switch_keywords_shaders_and_timed_colours_and_leave_ghosts_behind()
+    public void Render_effects_switch_keywords_shaders_and_timed_colours_and_leave_ghosts_behind()
     {
         var go = new GameObject("hero", typeof(CharacterController));
         var body = new GameObject("body", typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>();
@@ -166,7 +166,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J31_a_table_view_shows_the_rows_in_view_with_reused_cells_and_closes_up_a_removed_row()
+    public void A_table_view_shows_the_rows_in_view_with_reused_cells_and_closes_up_a_removed_row()
     {
         var table = Part<TableView>("table");
         table.numOfCell = 50;
@@ -210,7 +210,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J31_a_horizontal_table_of_several_rows_scrolls_to_a_share_of_its_length_and_past_its_end()
+    public void A_horizontal_table_of_several_rows_scrolls_to_a_share_of_its_length_and_past_its_end()
     {
         var table = Part<TableView>("table");
         table.horizontal = true;
@@ -251,7 +251,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J31_a_top_down_list_scrolls_past_its_first_screen_and_back_and_forth_with_each_row_shown_once()
+    public void A_top_down_list_scrolls_past_its_first_screen_and_back_and_forth_with_each_row_shown_once()
     {
         var list = Part<UnfixedTableView>("chat");
         list.createSequence = UnfixedTableView.CreateSequence.TopToBottom;
@@ -270,7 +270,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J31_a_chat_list_that_saves_row_heights_reloads_with_other_rows_and_adds_at_the_bottom()
+    public void A_chat_list_that_saves_row_heights_reloads_with_other_rows_and_adds_at_the_bottom()
     {
         var chat = Part<UnfixedTableView>("chat");
         chat.saveHeight = true;
@@ -320,7 +320,7 @@ public class WidgetTests : GameTest
     }
 
     [Fact]
-    public void J31_a_drop_down_menu_keeps_an_added_item_under_its_title_and_its_height_as_titles_come_and_go()
+    public void A_drop_down_menu_keeps_an_added_item_under_its_title_and_its_height_as_titles_come_and_go()
     {
         var menu = Part<SortDropDownMenu>("menu");
         menu.TitleCell = Resources.Load<GameObject>("Example/Title");
