@@ -109,7 +109,7 @@ public class LevelScene
         GameObject camera = Camera.main.gameObject;
         camera.transform.position = new Vector3(0, 20, -10);
         camera.transform.rotation = Quaternion.Euler(60, 0, 0);
-        camera.AddComponent<ProCamera2D>().axis = MovementAxis.XZ;
+        camera.AddComponent<ProCamera2D>().Axis = MovementAxis.XZ;
         camera.AddComponent<CameraHelper>();
         return level;
     }

@@ -23,7 +23,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
 
     public class ProCamera2D : MonoBehaviour
     {
-        public MovementAxis axis = MovementAxis.XY;
+        public MovementAxis Axis = MovementAxis.XY;
         public List<CameraTarget> CameraTargets = new List<CameraTarget>();
 
         /// <summary>Adds a target; its influence grows from 0 to the given values over duration seconds.</summary>
@@ -59,7 +59,7 @@ namespace Com.LuisPedroFonseca.ProCamera2D
         {
             if (CameraTargets.Count == 0 || CameraTargets[0].TargetTransform == null) return;
             CameraTarget target = CameraTargets[0];
-            int h = axis == MovementAxis.YZ ? 1 : 0, v = axis == MovementAxis.XY ? 1 : 2;
+            int h = Axis == MovementAxis.YZ ? 1 : 0, v = Axis == MovementAxis.XY ? 1 : 2;
             Vector3 pos = transform.position, goal = target.TargetTransform.position;
             pos[h] = Mathf.Lerp(pos[h], goal[h] + target.TargetOffset.x, target.TargetInfluenceH);
             pos[v] = Mathf.Lerp(pos[v], goal[v] + target.TargetOffset.y, target.TargetInfluenceV);
