@@ -110,7 +110,7 @@ public class TextList : MonoBehaviour
         }
         else
         {
-            elem = DequeueTextContrl(str, textColor);
+            elem = DequeueTextControl(str, textColor);
         }
         // The new message goes to the front, and all messages are then restacked so older ones
         // move up.
@@ -118,7 +118,7 @@ public class TextList : MonoBehaviour
         ResetTextsPosition();
         // Grows to 1.2 over 0.1 s, then shrinks back to 1 over the next 0.1 s.
         elem.rect.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.1f);
-        elem.rect.DOScale(Vector3.one, 0.1f).SetDelay<Tweener>(0.1f);
+        elem.rect.DOScale(Vector3.one, 0.1f).SetDelay(0.1f);
     }
 
     public void ResetTextsPosition()
@@ -131,7 +131,7 @@ public class TextList : MonoBehaviour
             idx += verticalPadding;
         }
     }
-    public TextElem DequeueTextContrl(string str, Color color)
+    public TextElem DequeueTextControl(string str, Color color)
     {
         // Reuses the oldest message. Its scale is reset to 1 and its timer to 0, so it restarts
         // the hold and fade as a fresh message.

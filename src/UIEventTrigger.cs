@@ -30,11 +30,11 @@ public class UIEventTrigger {
                 return;
             }
         }
-        EventTrigger.Entry itemClick = new EventTrigger.Entry();
-        itemClick.eventID = _type;
-        itemClick.callback = new EventTrigger.TriggerEvent();
-        itemClick.callback.AddListener(_action);
-        triggers.Add(itemClick);
+        EventTrigger.Entry entry = new EventTrigger.Entry();
+        entry.eventID = _type;
+        entry.callback = new EventTrigger.TriggerEvent();
+        entry.callback.AddListener(_action);
+        triggers.Add(entry);
     }
     public static void RemoveEvent(GameObject _go, EventTriggerType _type, UnityAction<BaseEventData> _action) {
         List<EventTrigger.Entry> triggers = Get(_go).triggers;

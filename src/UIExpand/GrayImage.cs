@@ -11,8 +11,8 @@ namespace UIExpand
             {
                 if (m_Material == null)
                 {
-                    Shader textShader = Shader.Find("UI/GrayImage");
-                    m_Material = new Material(textShader);
+                    Shader grayShader = Shader.Find("UI/GrayImage");
+                    m_Material = new Material(grayShader);
                 }
                 return m_Material != null ? m_Material : defaultMaterial;
             }

@@ -104,10 +104,10 @@ namespace UIExpand
                     row = 1;
                 if (col <= 0)
                     col = 1;
-                m_spriteGraphic.aniLenght = listTagInfor[i].len;
+                m_spriteGraphic.aniLength = listTagInfor[i].len;
                 if (listTagInfor[i].type == "Image")
                 {
-                    m_spriteGraphic.aniLenght = 1;                    
+                    m_spriteGraphic.aniLength = 1;                    
                 }
                 Rect uvpos = new Rect((listTagInfor[i].spIndex % row) * m_spriteGraphic.spSize.x,
                    Mathf.FloorToInt(listTagInfor[i].spIndex / row) * m_spriteGraphic.spSize.y, m_spriteGraphic.spSize.x, m_spriteGraphic.spSize.y);
@@ -161,9 +161,9 @@ namespace UIExpand
             {
                 for (int i = listTagInfor[j].strIndex * 4; i < listTagInfor[j].strIndex * 4 + 4; i++)
                 {
-                    UIVertex bbb = verts[i];
-                    bbb.uv0 = Vector2.zero;
-                    verts[i] = bbb;
+                    UIVertex vertex = verts[i];
+                    vertex.uv0 = Vector2.zero;
+                    verts[i] = vertex;
                 }
             }
 
@@ -171,13 +171,13 @@ namespace UIExpand
             {
                 for (int i = 0; i < vertCount; ++i)
                 {
-                    int tempVerCount = i & 3;
-                    m_TempVerts[tempVerCount] = verts[i];
-                    m_TempVerts[tempVerCount].position *= unitsPerPixel;
-                    m_TempVerts[tempVerCount].position.x += roundingOffset.x;
-                    m_TempVerts[tempVerCount].position.y += roundingOffset.y;
+                    int tempVertsIndex = i & 3;
+                    m_TempVerts[tempVertsIndex] = verts[i];
+                    m_TempVerts[tempVertsIndex].position *= unitsPerPixel;
+                    m_TempVerts[tempVertsIndex].position.x += roundingOffset.x;
+                    m_TempVerts[tempVertsIndex].position.y += roundingOffset.y;
 
-                    if (tempVerCount == 3)
+                    if (tempVertsIndex == 3)
                         toFill.AddUIVertexQuad(m_TempVerts);
                 }
             }
@@ -185,11 +185,11 @@ namespace UIExpand
             {
                 for (int i = 0; i < vertCount; ++i)
                 {
-                    int tempVerCount = i & 3;
-                    m_TempVerts[tempVerCount] = verts[i];
-                    m_TempVerts[tempVerCount].position *= unitsPerPixel;
+                    int tempVertsIndex = i & 3;
+                    m_TempVerts[tempVertsIndex] = verts[i];
+                    m_TempVerts[tempVertsIndex].position *= unitsPerPixel;
 
-                    if (tempVerCount == 3)
+                    if (tempVertsIndex == 3)
                         toFill.AddUIVertexQuad(m_TempVerts);
                 }
             }

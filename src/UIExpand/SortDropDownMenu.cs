@@ -242,7 +242,6 @@ namespace UIExpand
             GameObject obj = GameObject.Instantiate(ContentCell);
             Vector3 localpos;
             var Mask = ContentList[i].Mask;
-            var MaskRect = Mask.GetComponent<RectTransform>();
             if (order == ContentList[i].content.Count)
             {
                 float y = ContentList[i].NowSize.y > ContentList[i].GoalSize.y ? ContentList[i].NowSize.y : ContentList[i].GoalSize.y;
@@ -738,7 +737,7 @@ namespace UIExpand
         private IEnumerator Move(int NowTitleNum)
         {
             RectTransform Titlemask = ContentList[NowTitleNum].Mask.GetComponent<RectTransform>();
-            int Pos = 0;
+            int frame = 0;
             List<Vector3> MoveStartPos = new List<Vector3>();
             for (int i = NowTitleNum; i < TitleList.Count; i++)
             {
@@ -746,11 +745,11 @@ namespace UIExpand
             }
             while (Mathf.Abs(Titlemask.sizeDelta.y - ContentList[NowTitleNum].GoalSize.y) > 0.2f)
             {
-                Pos += 1;
+                frame += 1;
 
                 Titlemask.sizeDelta =
                     new Vector2(Titlemask.sizeDelta.x,
-                    Mathf.Lerp(ContentList[NowTitleNum].NowSize.y, ContentList[NowTitleNum].GoalSize.y, ((float)Pos / 8f)));
+                    Mathf.Lerp(ContentList[NowTitleNum].NowSize.y, ContentList[NowTitleNum].GoalSize.y, (frame / 8f)));
 
                 for (int i = NowTitleNum + 1; i < TitleList.Count; i++)
                 {
@@ -758,7 +757,7 @@ namespace UIExpand
                         new Vector3(MoveStartPos[i - NowTitleNum].x,
                                     Mathf.Lerp(MoveStartPos[i - NowTitleNum].y,
                                     MoveStartPos[i - NowTitleNum].y - ContentList[NowTitleNum].GoalSize.y + ContentList[NowTitleNum].NowSize.y,
-                                    ((float)Pos / 8f)));
+                                    (frame / 8f)));
                 }
                 yield return 0;
             }

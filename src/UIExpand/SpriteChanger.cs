@@ -40,16 +40,16 @@ namespace UIExpand
                 return;
             sprites[index] = sprite;
         }
-        public void ExchangeSprite(int Fdx, int Tdx)
+        public void ExchangeSprite(int fromIdx, int toIdx)
         {
-            if (Fdx < 0 || Tdx < 0 || Fdx >= sprites.Length || Tdx >= sprites.Length)
+            if (fromIdx < 0 || toIdx < 0 || fromIdx >= sprites.Length || toIdx >= sprites.Length)
                 return;
             // The two entries are swapped only when an Image exists and both entries are non-null.
-            if (_image != null && sprites[Fdx] != null && sprites[Tdx] != null)
+            if (_image != null && sprites[fromIdx] != null && sprites[toIdx] != null)
             {
-                Sprite sp = sprites[Tdx];
-                sprites[Tdx] = sprites[Fdx];
-                sprites[Fdx] = sp;
+                Sprite sp = sprites[toIdx];
+                sprites[toIdx] = sprites[fromIdx];
+                sprites[fromIdx] = sp;
             }
         }
     }

@@ -15,21 +15,21 @@ namespace UIExpand
         public Texture tex;
         public Vector2 spSize = new Vector2(32, 32);
         Mesh m_mesh = null;
-        public int aniLenght
+        public int aniLength
         {
             get
             {
-                return m_aniLenght;
+                return m_aniLength;
             }
             set
             {
-                m_aniLenght = value;
+                m_aniLength = value;
                 if (material != null)
                 {
                 }
             }
         }
-        int m_aniLenght = 1;
+        int m_aniLength = 1;
         protected override void Awake()
         {
             base.Awake();

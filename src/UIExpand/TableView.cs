@@ -60,7 +60,7 @@ namespace UIExpand
         {
             // Nothing is laid out or shown until ReloadData runs; from then on, every scroll
             // reruns the visibility pass.
-            onValueChanged.AddListener(OnScoreViewValueChanged);
+            onValueChanged.AddListener(OnScrollViewValueChanged);
         }
         public void ReloadData()
         {
@@ -105,7 +105,7 @@ namespace UIExpand
                 content.anchoredPosition = Vector2.zero;
             }
             reloading = true;
-            OnScoreViewValueChanged(Vector2.one);
+            OnScrollViewValueChanged(Vector2.one);
             reloading = false;
         }
 
@@ -358,7 +358,7 @@ namespace UIExpand
         /// range from both ends of the sorted live list, create the missing ones, and then run
         /// cellUpdateCall on every live cell.
         /// </summary>
-        void OnScoreViewValueChanged(Vector2 asixMoved)
+        void OnScrollViewValueChanged(Vector2 axisMoved)
         {
             int minIndex = 0;
             int maxIndex = 0;
@@ -464,9 +464,7 @@ namespace UIExpand
         /// </summary>
         public TableViewCell CellAtIndex(int idx)
         {
-            TableViewCell found = null;
-            found = mCellsUsed.Find((TableViewCell a) => { return (a.GetIndex() == idx); });
-            return found;
+            return mCellsUsed.Find((TableViewCell a) => { return (a.GetIndex() == idx); });
         }
 
         bool updateCellAtIndex(int idx)

@@ -65,7 +65,7 @@ namespace UIExpand
             int imgHeight = height;
 
 
-            Color32 test = new Color32();
+            Color32 pixel = new Color32();
             for (int x = 0; x < imgWidth; x++)
             {
                 for (int y = 0; y < imgHeight; y++)
@@ -146,10 +146,10 @@ namespace UIExpand
                     r /= pixSize;
                     g /= pixSize;
                     b /= pixSize;
-                    test.r = (byte)r;
-                    test.g = (byte)g;
-                    test.b = (byte)b;
-                    screenShot.SetPixel(x, y, test);
+                    pixel.r = (byte)r;
+                    pixel.g = (byte)g;
+                    pixel.b = (byte)b;
+                    screenShot.SetPixel(x, y, pixel);
                 }
             }
             screenShot.Apply();

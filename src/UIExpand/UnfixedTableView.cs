@@ -70,13 +70,13 @@ namespace UIExpand {
         protected override void Awake()
         {
             base.Awake();
-            _rt = (RectTransform)this.GetComponent<RectTransform>();
+            _rt = this.GetComponent<RectTransform>();
         }
 
 
         protected override void Start()
         {
-            onValueChanged.AddListener(this.OnScoreViewValueChanged);
+            onValueChanged.AddListener(this.OnScrollViewValueChanged);
         }
 
 
@@ -179,8 +179,8 @@ namespace UIExpand {
                 if (height < this.viewport.rect.height)
                 {
                     this.forceAlignTop = true;
-                    float pO = this.viewport.rect.height - height;
-                    MoveCells(pO);
+                    float blankHeight = this.viewport.rect.height - height;
+                    MoveCells(blankHeight);
                 }
                 
 
@@ -240,7 +240,7 @@ namespace UIExpand {
                 }
             }
 
-            this.OnScoreViewValueChanged(Vector2.zero);
+            this.OnScrollViewValueChanged(Vector2.zero);
             _updateContentSize(this.content.rect.height + delta);
             
         }
@@ -425,7 +425,7 @@ namespace UIExpand {
                 }
                 //更改content 大小
                 _updateContentSize(this.content.rect.height - height);
-                this.OnScoreViewValueChanged(Vector2.zero);
+                this.OnScrollViewValueChanged(Vector2.zero);
             }
         }
 
@@ -644,7 +644,7 @@ namespace UIExpand {
 
         }
 
-        void OnScoreViewValueChanged(Vector2 asixMoved)
+        void OnScrollViewValueChanged(Vector2 axisMoved)
         {
             UpdateView();
             RemoveOutOfViewportCells();
@@ -667,10 +667,8 @@ namespace UIExpand {
 
         public TableViewCell CellAtIndex(int idx)
         {
-            TableViewCell cell = null;
             // 返回idx -> Cell唯一的一个，没有相同的，所以可用Find
-            cell = mCellsUsed.Find(a => a.GetIndex() == idx);
-            return cell;
+            return mCellsUsed.Find(a => a.GetIndex() == idx);
         }
 
         // 保证idx的索引的cell一定存在，并加载到最新。并返回
