@@ -97,7 +97,7 @@ public class GameManager : Singleton<GameManager> {
             // cameraScale uses the width before the resize below; a 640-wide window gives 2.
             cameraScale = 1280f / Screen.width;
         }
-        float scale = (float)Screen.height / (float)Screen.width;
+        float scale = (float)Screen.height / Screen.width;
         // Width is fixed at 1280 and height keeps the screen's aspect. Example: a 1080 by 2340
         // screen gives a scale of about 2.167 and a height of 2773.
         Screen.SetResolution(1280, (int)(1280 * scale), true);

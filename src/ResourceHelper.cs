@@ -81,8 +81,8 @@ public class ResourceHelper : Singleton<ResourceHelper>
         Debug.Log("Resource Init");
         resourceMap.Clear();
         string json = Resources.Load("Data/ResourceMap").ToString();
-        ResourceInfoList rescueceList = JsonUtility.FromJson<ResourceInfoList>(json);
-        rescueceList.infoList.ForEach(x => resourceMap.Add(x.resPath, x));
+        ResourceInfoList resourceList = JsonUtility.FromJson<ResourceInfoList>(json);
+        resourceList.infoList.ForEach(x => resourceMap.Add(x.resPath, x));
 
         string path = "StandaloneWindows";
         #region Code对应平台的ab包
@@ -104,8 +104,7 @@ public class ResourceHelper : Singleton<ResourceHelper>
     /// <returns></returns>
     public GameObject LoadPrefab(string resourcePath)
     {
-        GameObject prefab = ResourceHelper.GetInstance().Load<GameObject>(resourcePath);
-        return prefab;
+        return ResourceHelper.GetInstance().Load<GameObject>(resourcePath);
     }
 
     /// <summary>
@@ -139,15 +138,15 @@ public class ResourceHelper : Singleton<ResourceHelper>
                 return null;
             }
 
-            GameObject gameobject = GameObject.Instantiate(prefab) as GameObject;
+            GameObject gameobject = GameObject.Instantiate(prefab);
             if(resNode != null)
             {
                 resNode.AddAssetRef(bundle.name);
             }
             else
             {
-                ResourceNode node1 = gameobject.AddComponent<ResourceNode>();
-                node1.AddAssetRef(bundle.name);
+                ResourceNode newNode = gameobject.AddComponent<ResourceNode>();
+                newNode.AddAssetRef(bundle.name);
             }           
             return gameobject;
         }
@@ -172,10 +171,10 @@ public class ResourceHelper : Singleton<ResourceHelper>
         List<string> depenNames = GetDependenciesNames(assetBundleName);
         for(int i = 0;i<depenNames.Count;i++)
         {
-            bundle = ResourceCache.GetBundle(_depenNames[i]);
+            bundle = ResourceCache.GetBundle(depenNames[i]);
             if(bundle == null)
             {
-                bundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/" +_depenNames[i]);
+                bundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + "/" +depenNames[i]);
                 if (bundle == null)
                 {
                     Debug.LogErrorFormat("LoadMainAssetBundle:asset name {0} lost depen asset bundle {1}", 
@@ -242,7 +241,7 @@ public class ResourceHelper : Singleton<ResourceHelper>
                     }
                     else
                     {
-                        GameObject gameObject = GameObject.Instantiate(go) as GameObject;
+                        GameObject gameObject = GameObject.Instantiate(go);
                         if (addResNode)
                         {
                             ResourceNode resNode = gameObject.AddComponent<ResourceNode>();
@@ -349,18 +348,18 @@ public class ResourceHelper : Singleton<ResourceHelper>
         depenNames.Add(assetBundleName);
         ResourceRequest request = new ResourceRequest();
         request.assetBundelName = assetBundleName;
-        request.loadingDeepCount = _depenNames.Count;
+        request.loadingDeepCount = depenNames.Count;
         request.allAssetLoadedCall = allAssetLoadedCall;
         resourceRequestList.Add(request);
 
         AssetBundle bundle = null;
         for (int i = 0; i < depenNames.Count; ++i)
         {
-            bundle = ResourceCache.GetBundle(_depenNames[i]);
+            bundle = ResourceCache.GetBundle(depenNames[i]);
             if (bundle == null)
             {
                 AssetProcessor processor = new AssetProcessor();
-                processor.assetBundelName = _depenNames[i];
+                processor.assetBundelName = depenNames[i];
                 processor.callback = new Callback<AssetBundle>(request.OnAssetLoaded);
                 this.EnqueueProcessor(processor);
             }

@@ -37,14 +37,12 @@ public class ResourceNode : MonoBehaviour
 
     public Object LoadObject(string resourcePath)
     {
-        Object go = ResourceHelper.GetInstance().Load<Object>(resourcePath);
-        return go;
+        return ResourceHelper.GetInstance().Load<Object>(resourcePath);
     }
 
     public GameObject LoadGameObject(string resourcePath)
     {
-        GameObject go = ResourceHelper.GetInstance().LoadGameObject(resourcePath,this);
-        return go;
+        return ResourceHelper.GetInstance().LoadGameObject(resourcePath,this);
     }
     #endregion
 
@@ -73,7 +71,7 @@ public class ResourceNode : MonoBehaviour
             if (go == null)
                 return;
 
-            UnityEngine.GameObject gameobject = GameObject.Instantiate(go) as GameObject;
+            UnityEngine.GameObject gameobject = GameObject.Instantiate(go);
             if (resourceLoadedCall != null)
                 resourceLoadedCall(gameobject);
         });

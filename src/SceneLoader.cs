@@ -11,7 +11,7 @@ public class SceneLoader
     }
 
     //场景卸载
-    public static void DeacitveScene(string sceneName)
+    public static void DeactivateScene(string sceneName)
     {
         SceneManager.UnloadScene(sceneName);
     }

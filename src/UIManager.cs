@@ -100,15 +100,15 @@ public class UIManager : Singleton<UIManager>
 
     public void Clear()
     {
-        List<IUIBase> mUIBase = new List<IUIBase>();
+        List<IUIBase> uiList = new List<IUIBase>();
         // Clear()不能在foreach中调用
         foreach (IUIBase inUIBase in mUIBases.Values)
         {
-            mUIBase.Add(inUIBase);
+            uiList.Add(inUIBase);
         }
-        for (int i = 0; i < mUIBase.Count; i++)
+        for (int i = 0; i < uiList.Count; i++)
         {
-            mUIBase[i].Close(true, null);
+            uiList[i].Close(true, null);
         }
         mUIBases.Clear();
 

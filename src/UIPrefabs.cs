@@ -7,8 +7,7 @@ public class UIPrefabs
 
     public static GameObject GetInstance<T>()
     {
-        var tmp = typeof(T);
-        string[] names = tmp.ToString().Split('.');
+        string[] names = typeof(T).ToString().Split('.');
         return GetInstance(names[names.Length-1]);
     }
 
