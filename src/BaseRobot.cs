@@ -95,8 +95,7 @@ public class BaseRobot : PlayerController,IPositionMonitorTarget
 		{
 			Vector3 pos = Vector3.MoveTowards(transform.position, farTarget.position , Time.deltaTime * moveSpeed);
 
-			Vector3 posO = transform.position;
-			pos.y = posO.y;
+			pos.y = transform.position.y;
 			SetDirection(pos - transform.position);
 
 			//边界检测
@@ -222,7 +221,7 @@ public class BaseRobot : PlayerController,IPositionMonitorTarget
         if (holePlayer == null) return false;
 
 
-		PlayerController closetPlayer = null;
+		PlayerController closestPlayer = null;
 
         float minDistance = float.MaxValue;
         float dis = holeCloseDistance * holeCloseDistance * holeSize * holeSize;
@@ -235,12 +234,12 @@ public class BaseRobot : PlayerController,IPositionMonitorTarget
             if (r > dis) continue;
             if (r <= minDistance)
             {
-                closetPlayer = player;
+                closestPlayer = player;
                 minDistance = r;
             }
         }
 
-        return closetPlayer != null;
+        return closestPlayer != null;
 	}
 
     public override void ItemDie()

@@ -95,8 +95,8 @@ public class CameraHelper : MonoBehaviour
             // Items hit last frame but not this one go back to the diffuse shader.
             foreach (ItemInfo old in oldList)
             {
-                bool isRemove = showList.Exists(x => x == old);
-                if (!isRemove)
+                bool isStillShown = showList.Exists(x => x == old);
+                if (!isStillShown)
                 {
                     old.ChangeShader("Mobile/Diffuse");
                 }
@@ -104,8 +104,8 @@ public class CameraHelper : MonoBehaviour
 
             foreach (ItemInfo go in showList)
             {
-                bool isAdd = oldList.Exists(x => x == go);
-                if (!isAdd)
+                bool wasShown = oldList.Exists(x => x == go);
+                if (!wasShown)
                 {
                     go.ChangeShader("Custom/Ghost");
                 }

@@ -15,7 +15,7 @@ public class EnemyPositionMonitor : MonoBehaviour {
 	public Transform centerTarget;
     
     private bool enableMonitor;
-	private List<IPositionMonitorTarget> currentMoniteTargets;
+	private List<IPositionMonitorTarget> currentMonitorTargets;
 	private List<Vector3> positionList;
 	private List<Vector3> directionList;
 	private List<PositionMonitorTargetType> typeList;
@@ -54,7 +54,7 @@ public class EnemyPositionMonitor : MonoBehaviour {
 
 	void Awake() {
 		instance = this;
-		currentMoniteTargets = new List<IPositionMonitorTarget>();
+		currentMonitorTargets = new List<IPositionMonitorTarget>();
 		positionList = new List<Vector3>();
 		directionList = new List<Vector3>();
 		typeList = new List<PositionMonitorTargetType>();
@@ -97,8 +97,8 @@ public class EnemyPositionMonitor : MonoBehaviour {
             typeList.Clear();
             var xAxis = Vector3.right;
             var yAxis = Vector3.forward;
-            for (int i = 0; i < currentMoniteTargets.Count; i++) {
-                var target = currentMoniteTargets[i];
+            for (int i = 0; i < currentMonitorTargets.Count; i++) {
+                var target = currentMonitorTargets[i];
                 Vector3 pos3d = target.TargetPosition;
                 pos3d.y = 0;
                 var viewportPoint = mainCamera.WorldToViewportPoint(pos3d);
@@ -125,14 +125,14 @@ public class EnemyPositionMonitor : MonoBehaviour {
 
 
     public void AddTarget(IPositionMonitorTarget enemy) {
-        if (!currentMoniteTargets.Contains(enemy)) {
-            currentMoniteTargets.Add(enemy);
+        if (!currentMonitorTargets.Contains(enemy)) {
+            currentMonitorTargets.Add(enemy);
         }
     }
 
     public void RemoveTarget(IPositionMonitorTarget enemy) {
-        if (currentMoniteTargets.Contains(enemy)) {
-            currentMoniteTargets.Remove(enemy);
+        if (currentMonitorTargets.Contains(enemy)) {
+            currentMonitorTargets.Remove(enemy);
         }
     }
 }

@@ -20,7 +20,7 @@ public class GameOverUI : UIBase<GameOverUI>
         panel.Find("bg/doubleBtn").GetComponent<Button>().onClick.AddListener(OnSelectDouble);
         mRankPanel = panel.Find("bg/RankPanel").GetComponent<RectTransform>();
         rewardNum = 0;
-        UpdatePlayerRand();
+        UpdatePlayerRank();
     }
 
 
@@ -69,7 +69,7 @@ public class GameOverUI : UIBase<GameOverUI>
     /// <summary>
     /// 更新玩家排名界面（根据玩家排名显示不同奖励和提示当前玩家的奖励）
     /// </summary>
-    public void UpdatePlayerRand()
+    public void UpdatePlayerRank()
     {
         var controllers = LevelManager.Instance.holesContainer;
         if (controllers == null)

@@ -100,11 +100,11 @@ public class HardRobot : BaseRobot {
                 }
                 if (targetHole != null) {
                     if (!(targetHole is BaseRobot)) {
-                        var closetPlayer = FindClosestTarget();
-                        if (closetPlayer) {
-                            if ((closetPlayer.position - this.transform.position).sqrMagnitude < (targetHole.transform.position - this.transform.position).sqrMagnitude) {
+                        var closestTarget = FindClosestTarget();
+                        if (closestTarget) {
+                            if ((closestTarget.position - this.transform.position).sqrMagnitude < (targetHole.transform.position - this.transform.position).sqrMagnitude) {
                                 targetHole = null;
-                                target = closetPlayer;
+                                target = closestTarget;
                             }
                         }
                     }
@@ -141,8 +141,8 @@ public class HardRobot : BaseRobot {
         if (targets == null) {
             return null;
         }
-        PlayerController closetTarget = null;
-        float closetDis = float.MaxValue;
+        PlayerController closestTarget = null;
+        float closestDis = float.MaxValue;
         foreach (var t in targets) {
             if (t == null || t == this)
                 continue;
@@ -153,15 +153,15 @@ public class HardRobot : BaseRobot {
                 continue;
             }
             float dis = (t.transform.position - this.transform.position).sqrMagnitude;
-            if (dis >= closetDis) {
+            if (dis >= closestDis) {
                 continue;
             }
             if (dis > 20 * 20) {
                 continue;
             }
-            closetDis = dis;
-            closetTarget = t;
+            closestDis = dis;
+            closestTarget = t;
         }
-        return closetTarget;
+        return closestTarget;
     }
 }

@@ -9,7 +9,7 @@ public class LevelManager : MonoBehaviour
     {
         public GameObject prefab;
         public float weight;
-        internal float propability;
+        internal float probability;
     }
     [System.Serializable]
     public class SpawnWeightConfig
@@ -101,8 +101,8 @@ public class LevelManager : MonoBehaviour
         float tmpWeight = 0;
         foreach (var s in enemyPrefabs)
         {
-            s.propability = tmpWeight + s.weight / totalWeight;
-            tmpWeight = s.propability;
+            s.probability = tmpWeight + s.weight / totalWeight;
+            tmpWeight = s.probability;
         }
 
         validAvatarContainer = new List<string>();
@@ -212,7 +212,7 @@ public class LevelManager : MonoBehaviour
                 int livenum = Singleton<PlayerData>.GetInstance().liveModeNum;
                 livenum++;
                 PlayerPrefs.SetInt("LiveModeNum", livenum);
-                Singleton<PlayerData>.GetInstance().liveModeNum = livenum; ;
+                Singleton<PlayerData>.GetInstance().liveModeNum = livenum;
                 break;
             case GameMode.SingleMode:
                 int recordnum = Singleton<PlayerData>.GetInstance().recordScore;
@@ -266,9 +266,9 @@ public class LevelManager : MonoBehaviour
         Debug.Log("游戏结束");
         Handheld.Vibrate();
 
-        int commetReward = Singleton<PlayerData>.GetInstance().commentReward;
+        int commentReward = Singleton<PlayerData>.GetInstance().commentReward;
         bool isAlert = Singleton<PlayerData>.GetInstance().isPopupComment;
-        if (commetReward == 0 && !isAlert)
+        if (commentReward == 0 && !isAlert)
         {
             Sdk.Instance.JumpToJudge();
         }
@@ -333,7 +333,7 @@ public class LevelManager : MonoBehaviour
         Vector3 createPosition = this.createPosition.position;
         float positionY = positionYRaise;
         Vector3 tmpPosition = new Vector3(createPosition.x, positionY, createPosition.z);
-        GameObject item = Instantiate(playerPrefab, tmpPosition, Quaternion.identity) as GameObject;
+        GameObject item = Instantiate(playerPrefab, tmpPosition, Quaternion.identity);
         PlayerController newBlackHole = item.GetComponent<PlayerController>();
 
         newBlackHole.playerName = Singleton<PlayerData>.GetInstance().showName;
@@ -370,8 +370,8 @@ public class LevelManager : MonoBehaviour
         for (int i = 0; i < enemyCount; i++)
         {
             var enemyName = GetRandomName();
-            float propotion = Random.Range(0.00f, 1.00f);
-            var enemyPrefab = (enemyPrefabs.Find(x => propotion <= x.propability) ?? enemyPrefabs[enemyPrefabs.Count - 1]).prefab;
+            float proportion = Random.Range(0.00f, 1.00f);
+            var enemyPrefab = (enemyPrefabs.Find(x => proportion <= x.probability) ?? enemyPrefabs[enemyPrefabs.Count - 1]).prefab;
             CreateEnemyBlackHole(GetRandomIndex(), enemyPrefab, enemyName, canRevive);
         }
     }
@@ -381,7 +381,7 @@ public class LevelManager : MonoBehaviour
         Vector3 createPosition = this.createPosition.position;
         float positionY = positionYRaise;
         Vector3 tmpPosition = new Vector3(createPosition.x, positionY, createPosition.z);
-        GameObject item = Instantiate(prefab, tmpPosition, Quaternion.identity) as GameObject;
+        GameObject item = Instantiate(prefab, tmpPosition, Quaternion.identity);
         BaseRobot newBlackHole = item.GetComponent<BaseRobot>();
 
         newBlackHole.playerName = enemyName;

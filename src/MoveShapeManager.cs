@@ -40,16 +40,16 @@ public class MoveShapeManager : MonoBehaviour {
     {
         for (int i = 0; i < PeopleCounts.Length; i++)
         {
-            var Counts = PeopleCounts[i];
-            for (int j = 0; j < Counts; j++)
+            var count = PeopleCounts[i];
+            for (int j = 0; j < count; j++)
             {
                 StartCoroutine(Create(1, PeoplePrefabs, PeoplePaths[i], 1f));
             }
         }
         for (int i = 0; i < CarCounts.Length; i++)
         {
-            var Counts = CarCounts[i];
-            for (int j = 0; j < Counts; j++)
+            var count = CarCounts[i];
+            for (int j = 0; j < count; j++)
             {
                 StartCoroutine(Create(-1, CarPrefabs, CarPaths[i], 2f));
             }

@@ -124,10 +124,10 @@ public class PlayerController : MonoBehaviour
         speedScale = 1;
         holeSize = 1;
 
-        // 2) 再应用等级（会用到已赋值的 currentLevel）
+        // 再应用等级（会用到已赋值的 currentLevel）
         SetLevel(currentLevel);
 
-        // 3) 最后应用皮肤
+        // 最后应用皮肤
         SetSkin(currentSkin);
         holeItemData = DataManager.GetInstance().GetHoleData(currentLevel);
         OnStart();
@@ -526,7 +526,7 @@ public class PlayerController : MonoBehaviour
             int addNum = 0;
             if ((Singleton<PlayerData>.GetInstance().hasBuff & 2) > 0)
             {
-                addNum = Mathf.FloorToInt((float)exp * 0.5f);
+                addNum = Mathf.FloorToInt(exp * 0.5f);
                 CurrentExp += addNum;
             }
             Singleton<TipsManager>.GetInstance().ShowTips("+"+ (exp + addNum), 120, 1);

@@ -8,5 +8,5 @@ public class PlayerInfoModel
     public string PlayerName;
     public int Score;
     public int RankNumber;
-    public string PlayerIndentifier;
+    public string PlayerIdentifier;
 }

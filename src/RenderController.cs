@@ -77,7 +77,7 @@ public class RenderController : MonoBehaviour
         }
         else
         {
-            curShaderEffects = (byte)(curShaderEffects & (~effect));
+            curShaderEffects = curShaderEffects & (~effect);
         }
         modShaderEffects |= effect;
 
@@ -588,13 +588,13 @@ public class AutoMoveAction : RoleAction
         if (!succ)
         {
             Debug.LogError("Path Finding Error !");
-            OnActoinEnd(false);
+            OnActionEnd(false);
         }
     }
 
     public override void ForceBreak()
     {
-        OnActoinEnd(false);
+        OnActionEnd(false);
     }
 
     public override bool TryBreak()
@@ -609,11 +609,11 @@ public class AutoMoveAction : RoleAction
         offset.y = 0;
         if (offset.magnitude < 0.1f)   //已经抵达目标位置
         {
-            OnActoinEnd(true);
+            OnActionEnd(true);
         }
     }
 
-    public void OnActoinEnd(bool isFinish)
+    public void OnActionEnd(bool isFinish)
     {
         _controller.StopMove();
         _controller.OnActionDone();

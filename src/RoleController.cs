@@ -305,13 +305,13 @@ public class RoleController {
         return false;
     }
 
-    public void PlayAction(RoleAction actoin) {
+    public void PlayAction(RoleAction action) {
         // The previous action is force-broken before the new one starts, so at most one action is
         // held.
         if (curAction != null) {
             curAction.ForceBreak();
         }
-        curAction = actoin;
+        curAction = action;
         curAction.Play();
     }
 

@@ -41,12 +41,12 @@ public class TouchUI : UIBase<TouchUI>
 
         joystickBg.gameObject.SetActive(true);
 
-        UIEventListener event1 = UIEventListener.Get(leftRT.gameObject);
-        event1.onDown = onLeftRTDown;
-        event1.onUp = onLeftRTUp;
-        event1.onBeginDrag = onLeftRTBeginDrag;
-        event1.onDrag = onLeftRTDrag;
-        event1.onEndDrag = onLeftRTEndDrag;
+        UIEventListener listener = UIEventListener.Get(leftRT.gameObject);
+        listener.onDown = onLeftRTDown;
+        listener.onUp = onLeftRTUp;
+        listener.onBeginDrag = onLeftRTBeginDrag;
+        listener.onDrag = onLeftRTDrag;
+        listener.onEndDrag = onLeftRTEndDrag;
         RegisterUpdate();
 
         AllowMove = true;
